@@ -1,0 +1,19 @@
+using System.IO;
+
+namespace JaldaVex.Helpers
+{
+    public class ImageHelper
+    {
+        /// <summary>
+        /// Copies from the stream's current position to the end. The input stream stays open.
+        /// </summary>
+        public static byte[] StreamToArray(Stream input)
+        {
+            using (MemoryStream ms = new MemoryStream())
+            {
+                input.CopyTo(ms);
+                return ms.ToArray();
+            }
+        }
+    }
+}
