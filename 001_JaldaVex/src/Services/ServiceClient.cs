@@ -30,7 +30,7 @@ namespace JaldaVex.Services
     /// </summary>
     public class ServiceClient
     {
-        public static async Task<WSResult> SendData(string token, string method, Object obj)
+        public static async Task<WSResult> SendData(string token, string method, Object obj = null)
         {
             string json = JsonConvert.SerializeObject(obj);
 
@@ -178,7 +178,7 @@ namespace JaldaVex.Services
 
 
 
-        public static async Task<WSResult> GetData(string token, string method, object obj, string param = "sParamsIn")
+        public static async Task<WSResult> GetData(string token, string method, object obj = null, string param = "sParamsIn")
         {
            
             string json = JsonConvert.SerializeObject(obj);

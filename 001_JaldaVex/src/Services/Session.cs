@@ -58,9 +58,22 @@ namespace JaldaVex.Services
         }
         /// <summary>
         /// No default value. Until it is set, URLs reduce to "/method" and every request fails into
-        /// the catch path.
+        /// the catch path. When the environment variable JALDAVEX_BASE_URL is set, its value is
+        /// answered instead, so the app can be pointed at another server; assignments still apply
+        /// when it is not set.
         /// </summary>
-        public static string Base_Url { get; set; }
+        public static string Base_Url
+        {
+            get
+            {
+                return Environment.GetEnvironmentVariable("JALDAVEX_BASE_URL") ?? base_Url;
+            }
+            set
+            {
+                base_Url = value;
+            }
+        }
+        private static string base_Url;
 
        
 

@@ -8,10 +8,32 @@ namespace JaldaVex.Views
 {
     public partial class DatiAuto : ContentPage
     {
-        public DatiAuto()
-        {
-            InitializeComponent();
-        }
+        private DatiAuto datiAuto;
+        private Image imageBanner;
+        private Label testAlertLbl;
+        private Button addBtn;
+        private Image ArrowLeft;
+        private Label VehicleBrandLbl;
+        private Label VehicleModelLbl;
+        private Label VehicleAlimLbl;
+        private Image ArrowRight;
+        private Image DeleteImg;
+        private StackLayout carouselLayout;
+        private Button CurrentCarBtn;
+        private StackLayout slUsaVettura;
+        private Label lbPeriodoDati;
+        private Image CurrentVehicleImage;
+        private Label ConsumoAutoLbl;
+        private StackLayout slConsumo;
+        private Label lbKmPercorsi;
+        private Label kmAutoLbl;
+        private Label lbTempoGuida;
+        private Label OreTotaliLbl;
+        private ActivityIndicator indicator;
+        private StackLayout ImageList;
+        private StackLayout EmptyGallery;
+        private StackLayout imageGallery;
+        private StackLayout MasterLayout;
 
         /// <summary>
         /// Builds the whole page in code and assigns the fields that the carousel, delete, add and

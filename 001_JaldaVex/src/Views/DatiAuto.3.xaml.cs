@@ -2,21 +2,18 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Linq;
-using JaldaVex.DependencyServices;
-using JaldaVex.Controls;
 using JaldaVex.Services;
 using JaldaVex.Models;
-using JaldaVex.Validators;
 
 namespace JaldaVex.Views
 {
     public partial class DatiAuto : ContentPage
     {
         /// <summary>
-        /// Runs every time the page is shown. It rebuilds the carousel and labels from the list, so
-        /// data changed on another page appears on return.
+        /// Rebuilds the carousel and labels from the list, so data changed on another page
+        /// appears when the constructor's messages call it.
         /// </summary>
-        private async void OnAppearing()
+        private async void refreshCarousel()
         {
             //carousel stuff
 

@@ -6,6 +6,7 @@ using JaldaVex.Models;
 using JaldaVex.Services;
 using JaldaVex.Views.popup;
 using Rg.Plugins.Popup.Services;
+using Rg.Plugins.Popup.Extensions;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Plugin.Settings.Abstractions;

@@ -1,5 +1,6 @@
 #pragma warning disable RECS0108 // Warns about static fields in generic types
 
+using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace JaldaVex.Views

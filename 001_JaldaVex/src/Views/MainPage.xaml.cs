@@ -5,10 +5,7 @@ using System.Threading.Tasks;
 using JaldaVex.Helpers;
 using JaldaVex.Models;
 using JaldaVex.Models.Charts;
-using JaldaVex.Models.Credentials;
-using JaldaVex.Models.Polizza;
-using JaldaVex.Models.Utente;
-using JaldaVex.Models.UserTopTenClient;
+using static JaldaVex.Models.UserTopTenClient;
 using JaldaVex.Services;
 using JaldaVex.ViewModel;
 using JaldaVex.Views;
@@ -44,6 +41,7 @@ namespace JaldaVex.Views
         public MainPage()
         {
             InitializeComponent();
+            PositionListView.ItemTemplate = new DataTemplate(new bd().LoadDataTemplate);
             PageHelper.EnsureTopPadding(this);
             if (Xamarin.Forms.Device.RuntimePlatform == Device.iOS)
             {
@@ -459,57 +457,6 @@ namespace JaldaVex.Views
             yesPositionFrame.IsVisible = false;
             noPositionLbl.IsVisible = true;
             PositionFlagLbl.IsVisible = false;
-        }
-
-        private async void showPosition()
-        {
-            try
-            {
-                var position = StatisticsLastWeek.Instance.Position;
-
-                // CurrentUserScore is turned back into text and deserialized on every call, so the
-                // values come from the session each time.
-                var currentUserScore = JsonConvert.DeserializeObject<UserScoreClient>(Session.ConnectedUser.CurrentUserScore.ToString());
-
-                // The flag only shows for ranks 1 to 3, and only while the stored user score is
-                // not 99999.
-                if (position == 1 || position == 2 || position == 3)
-                {
-                    if (currentUserScore.Position != 99999)
-                    {
-                        PositionFlagLbl.IsVisible = true;
-                    }
-                    else
-                    {
-                        PositionFlagLbl.IsVisible = false;
-                    }
-
-                }
-                else
-                {
-                    PositionFlagLbl.IsVisible = false;
-                }
-
-                // A position of 99999 is handled the same as having no weekly statistics, so the
-                // rank text is hidden.
-                if (position != 99999)
-                {
-                    // For example, position 3 with NTotal 1200 reads "3 su 1200 utenti".
-                    allUser = " su " + currentUserScore.NTotal.ToString().ToUpperInvariant() + " utenti";
-                    yesPositionFrame.Text = position.ToString() + allUser;
-                    yesPositionFrame.IsVisible = true;
-                    noPositionLbl.IsVisible = false;
-                }
-                else
-                {
-                    hidePosition();
-                }
-            }
-            catch (NullReferenceException ex)
-            {
-                Logger.INSTANCE.Log("showPosition", ex, GetType().FullName, "showPosition");
-                hidePosition();
-            }
         }
 
         async void TapGestureListPosition(object o, EventArgs te)

@@ -7,7 +7,6 @@ using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Rg.Plugins.Popup.Extensions;
 using JaldaVex.CustomRenderer;
-using JaldaVex.Helpers.LocalApi;
 using JaldaVex.Helpers;
 using Xamarin.Forms.Internals;
 using Plugin.FirebasePushNotification;
@@ -16,9 +15,22 @@ using Plugin.Media;
 
 namespace JaldaVex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfilePage : ContentPage
     {
+        /// <summary>
+        /// The connection list's row template: InitializeComponent hands it the page, whose
+        /// LoadRelatedUserCell builds each row.
+        /// </summary>
+        private sealed class ConnectionTemplate
+        {
+            internal ProfilePage root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.LoadRelatedUserCell();
+            }
+        }
+
         /// <summary>
         /// Builds one row template for the related-users list. Every binding resolves against the
         /// row's BindingContext (one related-user item), so the property names used here must exist

@@ -311,7 +311,7 @@ namespace JaldaVex.Views
                     imageBanner.Source = string.Empty;
                     // The position comes from the event and indexes Banners directly. An
                     // out-of-range index is caught and the banner is left cleared.
-                    imageBanner.Source = Xamarin.Forms.ImageSource.FromResource(BannerManager.Instance.Banners[position].ImageUrl, null);
+                    imageBanner.Source = Xamarin.Forms.ImageSource.FromResource(BannerManager.Instance.Banners[position].ImageUrl, (System.Reflection.Assembly)null);
 
                 }
                 catch { }
@@ -540,30 +540,6 @@ namespace JaldaVex.Views
         }
 
 
-        protected async override  void OnAppearing()
-        {
-            // img stays null unless the session user has a no-cache image URI, and it is passed to
-            // the server check as is.
-            ImageSource img = Session.ConnectedUser != null && !String.IsNullOrEmpty(Session.ConnectedUser.ImgUriForceNoCache) ? ProfileImage.Source : null;
-
-            if (Plugin.Connectivity.CrossConnectivity.IsSupported == false || (Plugin.Connectivity.CrossConnectivity.IsSupported && Plugin.Connectivity.CrossConnectivity.Current.IsConnected == true))
-            {
-                // ImgUri is read without a null check and parsed as an absolute Uri, so the
-                // session user must have a valid URI at this point.
-                if (ImageSource.FromUri(new Uri(Session.ConnectedUser.ImgUri)) == null)
-                    img = null;
-                string checkMessage = await ServiceClient.isUserImageUpdated(Session.AUTH_TOKEN, img);
-                // The change-image popup opens only when the server returns a non-blank message
-                // and the user has a no-cache image URI.
-                if (!string.IsNullOrWhiteSpace(checkMessage) && Session.ConnectedUser != null && !String.IsNullOrEmpty(Session.ConnectedUser.ImgUriForceNoCache))
-                {
-                    String message = checkMessage;
-
-                    await Navigation.PushPopupAsync(new ConfirmChangeImagePopup(message, img), true);
-                }
-            }
-        }
-
         /// <summary>
         /// 280 is the collapsed height of the connection list. It expands only when there are more
         /// than 3 connections.
@@ -571,9 +547,8 @@ namespace JaldaVex.Views
         private async void TapGestureListConnection(object o, EventArgs te)
         {
             StackLayout layout = (StackLayout)o;
-            // The expand arrow is looked up by name inside the first child of the tapped layout,
-            // so that child must contain an Image named ExpandImg.
-            var img = layout.Children.First().FindByName<Image>("ExpandImg");
+            // The expand arrow is the page's ExpandImg field, built with the page in code.
+            var img = ExpandImg;
             if (myConnectionList.HeightRequest == 280 && MyConnection != null && MyConnection.Count > 3)
             {
                 // The expanded height is the row count times the row height. For example, 6

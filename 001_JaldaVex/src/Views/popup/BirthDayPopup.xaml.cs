@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using JaldaVex.Services;
-using JaldaVex.Services.Communications;
-using JaldaVex.Services.Repository;
-using JaldaVex.Services.Singletons;
-using JaldaVex.Services.Utility;
 using Newtonsoft.Json;
 using Plugin.Settings;
 using Plugin.Settings.Abstractions;

@@ -1,4 +1,5 @@
 using System;
+using JaldaVex.Helpers;
 using JaldaVex.Models;
 using JaldaVex.Services;
 using Plugin.Connectivity;

@@ -23,7 +23,7 @@ namespace JaldaVex.Views.popup
         /// The switch value is read only in OnAppearing, so it takes effect when the popup is
         /// shown.
         /// </summary>
-        public ConfirmMessagePopup(String message, int SwitchInt, ConnectedUserSimpleClient OtherUser)
+        public ConfirmMessagePopup(String message, int SwitchInt = 0, ConnectedUserSimpleClient OtherUser = null)
         {
 
             InitializeComponent();

@@ -9,8 +9,6 @@ using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using JaldaVex.Services;
-using JaldaVex.Views.sharing;
-using JaldaVex.Libraries;
 
 
 namespace JaldaVex.Views.popup
@@ -27,7 +25,7 @@ namespace JaldaVex.Views.popup
         /// ContentType picks the mode. 0 is plain info, 1 offers sharing and 2 offers starting
         /// detection.
         /// </summary>
-        public InformationPopup(string Title, string Content, bool checkBtn, int ContentType)
+        public InformationPopup(string Title, string Content, bool checkBtn = false, int ContentType = 0)
         {
             check = checkBtn;
             title = Title;

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 using JaldaVex.Resources;
 using JaldaVex.Models;
 using System.Collections.Generic;
-using JaldaVex.Utils;
 
 namespace JaldaVex.Views.popup
 {
