@@ -13,10 +13,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Plugin.FirebasePushNotification;
 using Plugin.FirebasePushNotification.Abstractions;
-using JaldaVex.Controls.Helpers;
 using Android.Locations;
-using JaldaVex.Controls;
-using JaldaVex.Controls.Settings_Page;
 using System.Threading;
 
 namespace JaldaVex.Droid
@@ -184,6 +181,7 @@ namespace JaldaVex.Droid
             // starts the process without the activity.
             FirebasePushNotificationManager.Initialize(this, true,true,true);
             CrossFirebasePushNotification.Current.Subscribe("JaldaVex-ALL");
+            tryAutoLogin();
 
             if (timer == null) {
                 // The first tick comes after 3 s, then every 5 s for the life of the process. The

@@ -25,6 +25,6 @@ namespace JaldaVex.CustomRenderer
 	public enum ClipType
 	{
 		Circle,
-		Square
+		RoundedRectangle
 	}
 }

@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using XForms = Xamarin.Forms.Forms;
 using System.Diagnostics;
 
+[assembly: ExportRenderer(typeof(CircleImg), typeof(JaldaVex.Droid.CustomRenderer.ImageCircleAndroid))]
 
 namespace JaldaVex.Droid.CustomRenderer
 {

@@ -1,6 +1,8 @@
 using System.Net;
 using JaldaVex.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(JaldaVex.Droid.Services.GetIpAndroid))]
+
 namespace JaldaVex.Droid.Services
 {
 	class GetIpAndroid : IgetIpAddress

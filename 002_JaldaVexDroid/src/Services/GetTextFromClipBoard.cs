@@ -1,6 +1,8 @@
 using Android.Content;
 using JaldaVex.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(JaldaVex.Droid.Services.GetTextFromClipBoard))]
+
 namespace JaldaVex.Droid.Services
 {
 	class GetTextFromClipBoard : IClipBoard

@@ -2,6 +2,8 @@ using Android.Content;
 using Android.Widget;
 using JaldaVex.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(JaldaVex.Droid.Services.GetToastAndroid))]
+
 namespace JaldaVex.Droid.Services
 {
 	public class GetToastAndroid : IGetToast

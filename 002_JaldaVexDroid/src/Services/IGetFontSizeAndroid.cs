@@ -1,5 +1,7 @@
 using JaldaVex.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(JaldaVex.Droid.Services.IGetFontSizeAndroid))]
+
 namespace JaldaVex.Droid.Services
 {
 	public class IGetFontSizeAndroid : IGetFontSize
