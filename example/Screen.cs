@@ -29,6 +29,15 @@ namespace JaldaVex.Example
             return main == null ? null : Shown(main.Navigation.ModalStack.LastOrDefault() ?? main);
         }
 
+        // The tab bar under the pages, when no popup covers it.
+        static TabbedPage Tabs()
+        {
+            var main = Xamarin.Forms.Application.Current?.MainPage;
+            if (main == null || PopupNavigation.Instance.PopupStack.Count > 0)
+                return null;
+            return (main.Navigation.ModalStack.LastOrDefault() ?? main) as TabbedPage;
+        }
+
         static Page Shown(Page page)
         {
             if (page is TabbedPage tabs)
@@ -47,7 +56,7 @@ namespace JaldaVex.Example
                 if (page == null)
                     return "(nessuna pagina)";
                 text.AppendLine("=== " + page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : " \"" + page.Title + "\"") + " ===");
-                if (Xamarin.Forms.Application.Current.MainPage is TabbedPage tabs && Current() == Shown(tabs))
+                if (Tabs() is TabbedPage tabs)
                     text.AppendLine("  schede: " + string.Join(" | ", tabs.Children.Select(c => (c == tabs.CurrentPage ? "*" : "") + (c.Title ?? c.GetType().Name))));
                 var names = Names(page);
                 foreach (var (element, row) in Visible(page, -1))
@@ -105,6 +114,12 @@ namespace JaldaVex.Example
             if (words.Length == 2 && int.TryParse(words[1], out var row) && Find(words[0]) is ListView list)
                 return TapRow(list, row);
             var element = Find(target);
+            var tab = Tabs()?.Children.FirstOrDefault(c => string.Equals(c.Title, target, StringComparison.OrdinalIgnoreCase));
+            if (tab != null && (element == null || !Tappable(element)))
+            {
+                Tabs().CurrentPage = tab;
+                return null;
+            }
             if (element == null)
                 return "non c'è nessun elemento \"" + target + "\"";
             if (element is VisualElement visual && !visual.IsEnabled)
@@ -291,6 +306,7 @@ namespace JaldaVex.Example
                 case Button button: return button.Text;
                 case Entry entry: return entry.Text;
                 case Editor editor: return editor.Text;
+                case Image image: return (image.Source as FileImageSource)?.File;
                 default: return null;
             }
         }
@@ -331,7 +347,7 @@ namespace JaldaVex.Example
                 case ListView list:
                     text = "[lista] " + Cells(list).Count + " righe (tap " + name + " N)";
                     break;
-                case Image image when name != null && Tappable(image):
+                case Image image when Tappable(image):
                     text = "[immagine] " + ((image.Source as FileImageSource)?.File ?? (image.Source as UriImageSource)?.Uri?.ToString());
                     break;
                 case View view when name != null && view.GestureRecognizers.Count > 0:

@@ -4,6 +4,8 @@ using System.Linq;
 using Android.App;
 using JaldaVex.Droid;
 using JaldaVex.Example;
+using JaldaVex.Models;
+using JaldaVex.Services;
 using Xunit;
 
 namespace JaldaVex.Tests
@@ -41,6 +43,36 @@ namespace JaldaVex.Tests
             if (!AndroidHost.WaitUntil(() => JaldaVex.Example.Screen.Render().Contains(text), TimeSpan.FromSeconds(seconds)))
                 Assert.Fail("not shown: " + text + "\n" + Screen);
             return this;
+        }
+
+        static int accounts;
+
+        // A user signed up and consenting through the backend's own sign-up methods; answers the nickname.
+        public static string NewAccount(string password = "segreta1")
+        {
+            var nick = "u" + DateTime.Now.ToString("mmss") + (++accounts);
+            Environment.SetEnvironmentVariable("JALDAVEX_BASE_URL", backend.Value);
+            var user = new UserClient { Name = "Anna", LastName = "Bianchi", Nickname = nick, Email = nick + "@example.it", FacebookId = "0", Profession = "N/A", BirthDate = new DateTime(1990, 3, 1), UserProfileId = 3, Password = password };
+            Assert.True(ServiceClient.SendData("YOUR_CLIENT_ID", "UserRegister", user).Result.Status);
+            var privacy = new ParamsUserPrivacy { user = user, InformationPrivacy = true };
+            Assert.True(ServiceClient.SendData("YOUR_CLIENT_ID", "UpsertUserPrivacy", privacy).Result.Status);
+            return nick;
+        }
+
+        // Job 3: the login form, up to the first page after it.
+        public Phone LogIn(string nick, string password = "segreta1")
+        {
+            Sees("=== LoginPage");
+            Do("set usernameEntry " + nick, "set passwordEntry " + password, "tap loginBtn");
+            return Sees("=== ");
+        }
+
+        // Job 10: the first vehicle, chosen in AddCar from ChargeCar; ends on the Home tab.
+        public Phone AddFirstCar()
+        {
+            Sees("=== ChargeCar").Do("tap btAddCar").Sees("0:Fiat").Do("set brandPicker 0").Sees("0:Panda");
+            Do("set modelPicker 0").Sees("0:1.2").Do("set versionPicker 0", "tap addBtn");
+            return Sees("=== MainPage");
         }
 
         public void Dispose()

@@ -19,5 +19,15 @@ namespace JaldaVex.Tests
             using (var again = new Phone(settings))
                 again.Sees("=== LoginPage");
         }
+    
+        [Fact]
+        public void LoginThenFirstCarReachesHome()
+        {
+            var nick = Phone.NewAccount();
+            using (var phone = new Phone())
+            {
+                phone.Do("tap Inizia").LogIn(nick).AddFirstCar().Sees("schede: *Home | Auto | Oggi | Profilo");
+            }
+        }
     }
 }
