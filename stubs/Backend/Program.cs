@@ -33,8 +33,9 @@ public static class Program
         var home = Path.GetDirectoryName(typeof(Program).Assembly.Location);
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = home });
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
+        var store = new Store(Path.Combine(home, "Data"), builder.Configuration["JALDAVEX_BACKEND_DATA"]);
+        builder.Services.AddSingleton(store);
         var app = builder.Build();
-        var store = new Store(Path.Combine(home, "Data"), app.Configuration["JALDAVEX_BACKEND_DATA"]);
 
         app.Map("/api/WebServices/{method}", (HttpContext context, string method) => Handle(store, context, method));
         app.MapGet("/Images/{name}", (string name) => store.Image(name) is { } bytes

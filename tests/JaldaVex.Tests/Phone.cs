@@ -3,7 +3,10 @@ using System.IO;
 using System.Linq;
 using Android.App;
 using JaldaVex.Droid;
+using JaldaVex.Backend;
 using JaldaVex.Example;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using JaldaVex.Models;
 using JaldaVex.Services;
 using Xunit;
@@ -14,8 +17,11 @@ namespace JaldaVex.Tests
     // for the whole run, with its own settings file; driven with the example's commands.
     public sealed class Phone : IDisposable
     {
-        static readonly Lazy<string> backend = new Lazy<string>(() =>
-            JaldaVex.Backend.Program.Start("http://127.0.0.1:0").Urls.First() + "/api/WebServices");
+        static readonly Lazy<WebApplication> server = new Lazy<WebApplication>(() => JaldaVex.Backend.Program.Start("http://127.0.0.1:0"));
+        static readonly Lazy<string> backend = new Lazy<string>(() => server.Value.Urls.First() + "/api/WebServices");
+
+        // The backend replacement's data, as its operator would see them.
+        public static Store Backend => server.Value.Services.GetRequiredService<Store>();
 
         public readonly string Settings;
 
@@ -48,14 +54,14 @@ namespace JaldaVex.Tests
         static int accounts;
 
         // A user signed up and consenting through the backend's own sign-up methods; answers the nickname.
-        public static string NewAccount(string password = "segreta1")
+        public static string NewAccount(string password = "segreta1", int bornIn = 1990, bool privacy = true)
         {
             var nick = "u" + DateTime.Now.ToString("mmss") + (++accounts);
             Environment.SetEnvironmentVariable("JALDAVEX_BASE_URL", backend.Value);
-            var user = new UserClient { Name = "Anna", LastName = "Bianchi", Nickname = nick, Email = nick + "@example.it", FacebookId = "0", Profession = "N/A", BirthDate = new DateTime(1990, 3, 1), UserProfileId = 3, Password = password };
+            var user = new UserClient { Name = "Anna", LastName = "Bianchi", Nickname = nick, Email = nick + "@example.it", FacebookId = "0", Profession = "N/A", BirthDate = new DateTime(bornIn, 3, 1), UserProfileId = 3, Password = password };
             Assert.True(ServiceClient.SendData("YOUR_CLIENT_ID", "UserRegister", user).Result.Status);
-            var privacy = new ParamsUserPrivacy { user = user, InformationPrivacy = true };
-            Assert.True(ServiceClient.SendData("YOUR_CLIENT_ID", "UpsertUserPrivacy", privacy).Result.Status);
+            if (privacy)
+                Assert.True(ServiceClient.SendData("YOUR_CLIENT_ID", "UpsertUserPrivacy", new ParamsUserPrivacy { user = user, InformationPrivacy = true }).Result.Status);
             return nick;
         }
 

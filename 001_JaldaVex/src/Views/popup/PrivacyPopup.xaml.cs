@@ -93,9 +93,11 @@ namespace JaldaVex.Views.popup
                             // If the service reports failure, the popup stays open and the user
                             // remains on the current screen.
                             if(result.Status) {
-                                // The sign-in page becomes the main page before the popups are
-                                // removed, so that nothing behind the popup stays reachable for
-                                // the deleted account.
+                                // The stored session is dropped, so the sign-in page does not
+                                // restore the deleted account. It becomes the main page before the
+                                // popups are removed, so that nothing behind the popup stays
+                                // reachable for the deleted account.
+                                GDPRPopup.User = string.Empty;
                                 Application.Current.MainPage = new LoginPage();
                                 await Navigation.PopAllPopupAsync();
                             }
