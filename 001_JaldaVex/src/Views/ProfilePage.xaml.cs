@@ -458,8 +458,8 @@ namespace JaldaVex.Views
                             errorLbl.Text = result.MessageForUser;
                         else
                             errorLbl.Text = "Errore imprevisto";
-                        noConnectivity.IsVisible = false;
-                        noFriendList.IsVisible = true;
+                        noConnectivity.IsVisible = true;
+                        noFriendList.IsVisible = false;
                         myConnectionList.IsVisible = false;
                     }
                 }
