@@ -21,6 +21,7 @@ namespace JaldaVex.Tests
 
         public Phone(string settings = null)
         {
+            Console.SetOut(sync = TextWriter.Synchronized(printed));
             Settings = settings ?? Path.Combine(Path.GetTempPath(), "jaldavex-" + Guid.NewGuid().ToString("N") + ".json");
             Environment.SetEnvironmentVariable("JALDAVEX_SETTINGS", Settings);
             Environment.SetEnvironmentVariable("JALDAVEX_BASE_URL", backend.Value);
@@ -75,9 +76,22 @@ namespace JaldaVex.Tests
             return Sees("=== MainPage");
         }
 
+        // What the device printed (toasts, shares, notifications) while this phone ran.
+        readonly StringWriter printed = new StringWriter();
+        readonly TextWriter console = Console.Out, sync;
+
+        // Waits until the device has printed the text.
+        public Phone Printed(string text)
+        {
+            if (!AndroidHost.WaitUntil(() => { lock (sync) return printed.ToString().Contains(text); }, TimeSpan.FromSeconds(10)))
+                Assert.Fail("not printed: " + text);
+            return this;
+        }
+
         public void Dispose()
         {
             AndroidHost.Shutdown();
+            Console.SetOut(console);
         }
     }
 }
