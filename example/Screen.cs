@@ -306,7 +306,7 @@ namespace JaldaVex.Example
                 case Button button: return button.Text;
                 case Entry entry: return entry.Text;
                 case Editor editor: return editor.Text;
-                case Image image: return (image.Source as FileImageSource)?.File;
+                case Image image: return (image.Source as FileImageSource)?.File ?? (image.Source as UriImageSource)?.Uri?.ToString();
                 default: return null;
             }
         }
@@ -348,7 +348,7 @@ namespace JaldaVex.Example
                     text = "[lista] " + Cells(list).Count + " righe (tap " + name + " N)";
                     break;
                 case Image image when Tappable(image):
-                    text = "[immagine] " + ((image.Source as FileImageSource)?.File ?? (image.Source as UriImageSource)?.Uri?.ToString());
+                    text = "[immagine] " + Text(image);
                     break;
                 case View view when name != null && view.GestureRecognizers.Count > 0:
                     text = "";

@@ -71,7 +71,7 @@ namespace JaldaVex.Tests
         public Phone AddFirstCar()
         {
             Sees("=== ChargeCar").Do("tap btAddCar").Sees("0:Fiat").Do("set brandPicker 0").Sees("0:Panda");
-            Do("set modelPicker 0").Sees("0:1.2").Do("set versionPicker 0", "tap addBtn");
+            Do("set modelPicker 0").Sees("0:1.2").Do("set versionPicker 0").Sees("Aggiungi Veicolo\n").Do("tap addBtn");
             return Sees("=== MainPage");
         }
 
