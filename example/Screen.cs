@@ -347,7 +347,7 @@ namespace JaldaVex.Example
                 case ListView list:
                     text = "[lista] " + Cells(list).Count + " righe (tap " + name + " N)";
                     break;
-                case Image image when Tappable(image):
+                case Image image when Tappable(image) || name != null:
                     text = "[immagine] " + ((image.Source as FileImageSource)?.File ?? (image.Source as UriImageSource)?.Uri?.ToString());
                     break;
                 case View view when name != null && view.GestureRecognizers.Count > 0:

@@ -75,6 +75,17 @@ namespace JaldaVex.Tests
             return Sees("=== MainPage");
         }
 
+        // What the app prints on the console (opened links, toasts, shares) while the commands run.
+        public string Prints(params string[] commands)
+        {
+            var shown = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            try { Do(commands); }
+            finally { Console.SetOut(shown); }
+            return printed.ToString();
+        }
+
         public void Dispose()
         {
             AndroidHost.Shutdown();
