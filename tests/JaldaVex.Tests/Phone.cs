@@ -94,6 +94,15 @@ namespace JaldaVex.Tests
             return this;
         }
 
+        // What the app prints on the console (opened links, toasts, shares) while the commands run.
+        public string Prints(params string[] commands)
+        {
+            int from;
+            lock (sync) from = printed.ToString().Length;
+            Do(commands);
+            lock (sync) return printed.ToString().Substring(from);
+        }
+
         public void Dispose()
         {
             AndroidHost.Shutdown();
