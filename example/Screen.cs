@@ -94,7 +94,13 @@ namespace JaldaVex.Example
                         error = null;
                         break;
                     case "wait": AndroidHost.Wait(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture))); return null;
-                    case "shake": AndroidHost.Run(() => CrossSensors.PostAccelerometerReading(20, 20, 20)); error = null; break;
+                    case "shake":
+                        // The phone at rest, then jolted: the app measures a shake as the change between two readings.
+                        AndroidHost.Run(() => CrossSensors.PostAccelerometerReading(0, 0, 9.81));
+                        AndroidHost.Wait(TimeSpan.FromMilliseconds(200));
+                        AndroidHost.Run(() => CrossSensors.PostAccelerometerReading(20, 20, 20));
+                        error = null;
+                        break;
                     case "drive": CrossGeolocator.Drive(Path.GetFullPath(rest)); error = null; break;
                     case "photo": CrossMedia.PhotoFile = Path.GetFullPath(rest); return null;
                     default: return "comando sconosciuto: " + verb + " (tap, set, swipe, back, answer, wait, shake, drive, photo, quit)";
@@ -346,6 +352,9 @@ namespace JaldaVex.Example
                     break;
                 case ListView list:
                     text = "[lista] " + Cells(list).Count + " righe (tap " + name + " N)";
+                    break;
+                case Image image when image.Source == null && !image.BackgroundColor.IsDefault:
+                    text = "[riquadro] " + image.BackgroundColor.ToHex();
                     break;
                 case Image image when Tappable(image):
                     text = "[immagine] " + ((image.Source as FileImageSource)?.File ?? (image.Source as UriImageSource)?.Uri?.ToString());

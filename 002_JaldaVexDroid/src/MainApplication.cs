@@ -122,8 +122,6 @@ namespace JaldaVex.Droid
                     Session.AUTH_TOKEN = tk.Guid;
                     Session.ConnectedUser = tk.User;
 
-                    updateFCM();
-
                     try
                     {
                         WSResult result = await ServiceClient.GetData(Session.AUTH_TOKEN, "GetAllParams", null, "sParamsIn");
@@ -181,6 +179,7 @@ namespace JaldaVex.Droid
             // starts the process without the activity.
             FirebasePushNotificationManager.Initialize(this, true,true,true);
             CrossFirebasePushNotification.Current.Subscribe("JaldaVex-ALL");
+            updateFCM();
             tryAutoLogin();
 
             if (timer == null) {

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Android.Runtime;
 using Plugin.FirebasePushNotification;
 using Plugin.Geolocator;
+using Plugin.Sensors;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -110,6 +111,7 @@ namespace Android.App
 				foreach (object plugin in new object[] { CrossGeolocator.Current, CrossFirebasePushNotification.Current })
 					foreach (var field in plugin.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
 						field.SetValue(plugin, null);
+				CrossSensors.Reset();
 				LastError = null;
 			});
 		}

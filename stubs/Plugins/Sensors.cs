@@ -16,6 +16,12 @@ namespace Plugin.Sensors
 		{
 			Accelerometer.Post(new MotionReading(x, y, z));
 		}
+
+		// Host hook: the process ends, and with it everyone reading the accelerometer.
+		public static void Reset()
+		{
+			Accelerometer.Clear();
+		}
 	}
 
 	public struct MotionReading
@@ -50,6 +56,12 @@ namespace Plugin.Sensors
 			lock (observers)
 				observers.Add(observer);
 			return new Subscription(this, observer);
+		}
+
+		internal void Clear()
+		{
+			lock (observers)
+				observers.Clear();
 		}
 
 		internal void Post(T reading)

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Android.App;
 using JaldaVex.Droid;
 using JaldaVex.Example;
@@ -24,7 +25,17 @@ namespace JaldaVex.Tests
             Settings = settings ?? Path.Combine(Path.GetTempPath(), "jaldavex-" + Guid.NewGuid().ToString("N") + ".json");
             Environment.SetEnvironmentVariable("JALDAVEX_SETTINGS", Settings);
             Environment.SetEnvironmentVariable("JALDAVEX_BASE_URL", backend.Value);
+            NewProcess();
             AndroidHost.Launch<MainApplication, MainActivity>();
+        }
+
+        // A new process starts with the app's static Session empty (the tests share one process):
+        // no user, a new Tracker and Registration, the default settings.
+        static void NewProcess()
+        {
+            foreach (var field in typeof(Session).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (!field.IsLiteral)
+                    field.SetValue(null, null);
         }
 
         public string Screen => JaldaVex.Example.Screen.Render();
@@ -71,7 +82,8 @@ namespace JaldaVex.Tests
         public Phone AddFirstCar()
         {
             Sees("=== ChargeCar").Do("tap btAddCar").Sees("0:Fiat").Do("set brandPicker 0").Sees("0:Panda");
-            Do("set modelPicker 0").Sees("0:1.2").Do("set versionPicker 0", "tap addBtn");
+            // addBtn comes on once the backend has found the vehicle.
+            Do("set modelPicker 0").Sees("0:1.2").Do("set versionPicker 0").Sees("Aggiungi Veicolo\n").Do("tap addBtn");
             return Sees("=== MainPage");
         }
 
