@@ -98,7 +98,7 @@ namespace JaldaVex.Example
                         // The phone at rest, then jolted: the app measures a shake as the change between two readings.
                         AndroidHost.Run(() => CrossSensors.PostAccelerometerReading(0, 0, 9.81));
                         AndroidHost.Wait(TimeSpan.FromMilliseconds(200));
-                        AndroidHost.Run(() => CrossSensors.PostAccelerometerReading(20, 20, 20));
+                        AndroidHost.Run(() => CrossSensors.PostAccelerometerReading(30, 30, 30));
                         error = null;
                         break;
                     case "drive": CrossGeolocator.Drive(Path.GetFullPath(rest)); error = null; break;

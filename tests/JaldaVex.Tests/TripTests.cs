@@ -57,8 +57,13 @@ namespace JaldaVex.Tests
         // Moving, then parked long enough (60 slow fixes) for the app to close the trip.
         static IEnumerable<double> Trip(int fixes) => Moving(fixes).Concat(Enumerable.Repeat(0.0, 60));
 
-        // A new driver logged in with a first car, on the Home tab.
-        static Phone SignIn(Phone phone) => phone.Do("tap Inizia").LogIn(Phone.NewAccount()).AddFirstCar();
+        // A new driver logged in with a first car, on the Home tab, the GPS listening.
+        static Phone SignIn(Phone phone)
+        {
+            phone.Do("tap Inizia").LogIn(Phone.NewAccount()).AddFirstCar();
+            Assert.True(AndroidHost.WaitUntil(() => CrossGeolocator.Current.IsListening, TimeSpan.FromSeconds(5)));
+            return phone;
+        }
 
         // What the backend holds for today on the car in use, asked as DatiOggi asks it.
         static JObject Today(string method)
@@ -76,15 +81,15 @@ namespace JaldaVex.Tests
 
         static double KmToday() => (double)Today("GetInstantStatistics")["EsimatedKM"];
 
-        // What the app prints (toasts, notifications) while the commands run.
-        static string Prints(Phone phone, params string[] commands)
+        // What the app prints (toasts, notifications) while the user acts.
+        static string Prints(Action act)
         {
             var was = Console.Out;
             var text = new StringWriter();
             Console.SetOut(TextWriter.Synchronized(text));
             try
             {
-                phone.Do(commands);
+                act();
             }
             finally
             {
@@ -115,9 +120,8 @@ namespace JaldaVex.Tests
         {
             using (var phone = new Phone())
             {
-                SignIn(phone);
-                Assert.True(AndroidHost.WaitUntil(() => CrossGeolocator.Current.IsListening, TimeSpan.FromSeconds(5)));
-                phone.Do("tap Profilo", "tap impostazioni.png", "tap switchMode", "tap Salva");
+                // SignIn waits for the START that the tabs send; manual mode sends STOP, auto SOFT.
+                SignIn(phone).Do("tap Profilo", "tap impostazioni.png", "tap switchMode", "tap Salva");
                 Assert.False(CrossGeolocator.Current.IsListening);
                 phone.Do("tap impostazioni.png", "tap switchMode", "tap Salva");
                 Assert.True(CrossGeolocator.Current.IsListening);
@@ -211,7 +215,7 @@ namespace JaldaVex.Tests
                 SignIn(phone);
                 // 5 to 9 m/s in a second: about 0.4 g, over the 0.3 g danger limit.
                 phone.Do(Track(new[] { 5.0, 5, 5, 9 })).Sees("DangerLayout: [riquadro]");
-                Assert.Contains("[toast] Il menu è disabilitato durante la guida", Prints(phone, "back"));
+                Assert.Contains("[toast] Il menu è disabilitato durante la guida", Prints(() => phone.Do("back")));
                 Assert.Contains("=== ScreenCover", phone.Screen);
                 Assert.Contains("si sbloccherà automaticamente dopo 300 secondi", phone.Screen);
             }
@@ -238,7 +242,7 @@ namespace JaldaVex.Tests
                 Assert.Contains("=== MainPage", phone.Screen);
                 phone.Do("tap Profilo", "tap impostazioni.png", "tap switchMode", "tap Salva", "wait 3", "shake");
                 phone.Sees("Vuoi iniziare a registrare la tua sessione di guida?");
-                Assert.Contains("[toast] JALDAVEX ha avviato il motore di rilevazione", Prints(phone, "tap registrationBtn"));
+                Assert.Contains("[toast] JALDAVEX ha avviato il motore di rilevazione", Prints(() => phone.Do("tap registrationBtn")));
                 Assert.Contains("=== ProfilePage", phone.Screen);
                 Assert.Equal(TrackerState.Working, Session.Tracker.CurrentState);
                 Assert.True(CrossGeolocator.Current.IsListening);
@@ -277,9 +281,8 @@ namespace JaldaVex.Tests
                 SignIn(phone);
                 // 45 % is over the 40 % limit but within its 8-point warning margin.
                 Battery(45, BatteryStatus.Discharging);
-                var printed = Prints(phone, Track(Moving(4)), "wait 0.5");
+                var printed = Prints(() => phone.Do(Track(Moving(4))).Sees("=== ScreenCover").Do("wait 0.5"));
                 Assert.Single(printed.Split('\n'), l => l.Contains("Collega il tuo smartphone all'alimentatore"));
-                phone.Sees("=== ScreenCover");
             }
         }
 
