@@ -107,11 +107,13 @@ namespace JaldaVex.Tests
         }
 
         // What the app prints on the console (opened links, toasts, shares) while the commands run.
-        public string Prints(params string[] commands)
+        public string Prints(params string[] commands) => Prints(() => Do(commands));
+
+        public string Prints(Action act)
         {
             int from;
             lock (sync) from = printed.ToString().Length;
-            Do(commands);
+            act();
             lock (sync) return printed.ToString().Substring(from);
         }
 

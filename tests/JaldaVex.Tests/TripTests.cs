@@ -81,23 +81,6 @@ namespace JaldaVex.Tests
 
         static double KmToday() => (double)Today("GetInstantStatistics")["EsimatedKM"];
 
-        // What the app prints (toasts, notifications) while the user acts.
-        static string Prints(Action act)
-        {
-            var was = Console.Out;
-            var text = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(text));
-            try
-            {
-                act();
-            }
-            finally
-            {
-                Console.SetOut(was);
-            }
-            return text.ToString();
-        }
-
         [Fact]
         public void LaunchStartsTheLocationServiceClearsNotificationsAndTicksTheTimer()
         {
@@ -215,7 +198,7 @@ namespace JaldaVex.Tests
                 SignIn(phone);
                 // 5 to 9 m/s in a second: about 0.4 g, over the 0.3 g danger limit.
                 phone.Do(Track(new[] { 5.0, 5, 5, 9 })).Sees("DangerLayout: [riquadro]");
-                Assert.Contains("[toast] Il menu è disabilitato durante la guida", Prints(() => phone.Do("back")));
+                Assert.Contains("[toast] Il menu è disabilitato durante la guida", phone.Prints("back"));
                 Assert.Contains("=== ScreenCover", phone.Screen);
                 Assert.Contains("si sbloccherà automaticamente dopo 300 secondi", phone.Screen);
             }
@@ -242,7 +225,7 @@ namespace JaldaVex.Tests
                 Assert.Contains("=== MainPage", phone.Screen);
                 phone.Do("tap Profilo", "tap impostazioni.png", "tap switchMode", "tap Salva", "wait 3", "shake");
                 phone.Sees("Vuoi iniziare a registrare la tua sessione di guida?");
-                Assert.Contains("[toast] JALDAVEX ha avviato il motore di rilevazione", Prints(() => phone.Do("tap registrationBtn")));
+                Assert.Contains("[toast] JALDAVEX ha avviato il motore di rilevazione", phone.Prints("tap registrationBtn"));
                 Assert.Contains("=== ProfilePage", phone.Screen);
                 Assert.Equal(TrackerState.Working, Session.Tracker.CurrentState);
                 Assert.True(CrossGeolocator.Current.IsListening);
@@ -281,7 +264,7 @@ namespace JaldaVex.Tests
                 SignIn(phone);
                 // 45 % is over the 40 % limit but within its 8-point warning margin.
                 Battery(45, BatteryStatus.Discharging);
-                var printed = Prints(() => phone.Do(Track(Moving(4))).Sees("=== ScreenCover").Do("wait 0.5"));
+                var printed = phone.Prints(() => phone.Do(Track(Moving(4))).Sees("=== ScreenCover").Do("wait 0.5"));
                 Assert.Single(printed.Split('\n'), l => l.Contains("Collega il tuo smartphone all'alimentatore"));
             }
         }
