@@ -22,20 +22,20 @@ namespace JaldaVex.Example
         // The page the user sees: the top popup, else the top modal page, else MainPage (its current tab).
         public static Page Current()
         {
-            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
-            if (popup != null)
-                return popup;
+            return PopupNavigation.Instance.PopupStack.LastOrDefault() ?? Shown(Window());
+        }
+
+        // The window's page under the popups: the top modal page, else MainPage.
+        static Page Window()
+        {
             var main = Xamarin.Forms.Application.Current?.MainPage;
-            return main == null ? null : Shown(main.Navigation.ModalStack.LastOrDefault() ?? main);
+            return main?.Navigation.ModalStack.LastOrDefault() ?? main;
         }
 
         // The tab bar under the pages, when no popup covers it.
         static TabbedPage Tabs()
         {
-            var main = Xamarin.Forms.Application.Current?.MainPage;
-            if (main == null || PopupNavigation.Instance.PopupStack.Count > 0)
-                return null;
-            return (main.Navigation.ModalStack.LastOrDefault() ?? main) as TabbedPage;
+            return PopupNavigation.Instance.PopupStack.Count > 0 ? null : Window() as TabbedPage;
         }
 
         static Page Shown(Page page)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Android.Content;
 using JaldaVex.Models;
 using JaldaVex.Services;
-using Newtonsoft.Json;
 using Plugin.Connectivity;
 using Xunit;
 
@@ -19,12 +18,10 @@ namespace JaldaVex.Tests
         // A user signed up and signed in through the backend, with a car in use.
         static TokenClient Account(string lastName = null)
         {
-            var login = new LoginParam { UsernameOrEmail = Phone.NewAccount(), Password = "segreta1" };
-            var user = JsonConvert.DeserializeObject<TokenClient>(ServiceClient.SendData("YOUR_PUBLIC_LOGIN_TOKEN", "LoginUser", login).Result.Object.ToString());
+            var user = Phone.Driver(1, out var car);
+            cars[user.UserId] = car;
             if (lastName != null)
                 Send(user, "UpsertEntity", new ParamsIn { EntityName = "UserClient", EntityJson = new UserClient { Id = user.UserId, LastName = lastName } });
-            var car = new ParamsIn { EntityName = "VehicleUserClient", EntityJson = new VehicleUserClient { VehicleId = 1, IsDefault = true } };
-            cars[user.UserId] = JsonConvert.DeserializeObject<VehicleUserClient>(Send(user, "UpsertEntity", car).Object.ToString()).Id;
             return user;
         }
 
@@ -47,8 +44,7 @@ namespace JaldaVex.Tests
         {
             var accs = new double[4];
             accs[band] = 1;
-            var trip = new DataCollectionClient { VehicleUserId = cars[user.UserId], DriveInSession = Guid.NewGuid().ToString(), TimeStamp = DateTime.Today.AddDays(-7).AddHours(9), DrivingTime = 1200, EsimatedKM = 15, Accs = accs, Fuels = new double[3] };
-            Send(user, "DataCollectionRegister", new ParamsIn { EntityName = "DataCollectionClient", EntityJson = trip });
+            Phone.Upload(user.Guid, cars[user.UserId], DateTime.Today.AddDays(-7).AddHours(9), 15, 1200, accs);
         }
 
         static Phone OnProfile(Phone phone, TokenClient user)
@@ -202,8 +198,6 @@ namespace JaldaVex.Tests
             Drove(friend, 0);
             Drove(me, 1);
             Link(friend, me, 2);
-            // A new process starts with no statistics loaded.
-            StatisticsLastWeek.Instance.Clear();
             using (var phone = new Phone())
             {
                 OnProfile(phone, me).Sees("ScoreLbl: 75").Do("tap myConnectionList 0").Sees("OtherScore: 100");
@@ -220,7 +214,6 @@ namespace JaldaVex.Tests
             Drove(sharing, 0);
             Link(sharing, me, 2);
             Link(notSharing, me, 1);
-            StatisticsLastWeek.Instance.Clear();
             using (var phone = new Phone())
             {
                 OnProfile(phone, me).Do("tap myConnectionList 0").Sees("OtherScore: 100").Sees("MyScore: Non hai statistiche");

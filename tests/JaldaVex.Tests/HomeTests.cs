@@ -4,7 +4,6 @@ using System.Linq;
 using Android.App;
 using JaldaVex.Models;
 using JaldaVex.Services;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace JaldaVex.Tests
@@ -32,17 +31,11 @@ namespace JaldaVex.Tests
 
         static string Driver(long vehicleId, out string code, params (DateTime At, double Km, int Seconds, double[] Accs)[] trips)
         {
-            var nick = Phone.NewAccount();
-            var login = JsonConvert.DeserializeObject<TokenClient>(ServiceClient.SendData("YOUR_PUBLIC_LOGIN_TOKEN", "LoginUser", new LoginParam { UsernameOrEmail = nick, Password = "segreta1" }).Result.Object.ToString());
-            code = login.User.Code;
-            var car = ServiceClient.SendData(login.Guid, "UpsertEntity", new ParamsIn { EntityName = "VehicleUserClient", EntityJson = new VehicleUserClient { VehicleId = vehicleId, IsDefault = true } }).Result;
-            var carId = JsonConvert.DeserializeObject<VehicleUserClient>(car.Object.ToString()).Id;
+            var user = Phone.Driver(vehicleId, out var car);
+            code = user.User.Code;
             foreach (var trip in trips)
-            {
-                var batch = new DataCollectionClient { DriveInSession = Guid.NewGuid().ToString(), TimeStamp = trip.At, DrivingTime = trip.Seconds, EsimatedKM = trip.Km, VehicleUserId = carId, Accs = trip.Accs, Fuels = trip.Accs.Take(3).ToArray(), Speeds = new string[0] };
-                Assert.True(ServiceClient.SendData(login.Guid, "DataCollectionRegister", new ParamsIn { EntityName = "DataCollectionClient", EntityJson = batch }).Result.Status);
-            }
-            return nick;
+                Phone.Upload(user.Guid, car, trip.At, trip.Km, trip.Seconds, trip.Accs);
+            return user.User.Nickname;
         }
     }
 
@@ -53,11 +46,8 @@ namespace JaldaVex.Tests
 
         public HomeTests(WeekOfDrivers week) => this.week = week;
 
-        // A new process starts without statistics: the app's own Clear, as at logout, stands for that here.
         static Phone Home(string nick)
         {
-            StatisticsLastWeek.Instance.Clear();
-            StatisticsCustom.Instance.Clear();
             return new Phone().Do("tap Inizia").LogIn(nick).Sees("=== MainPage");
         }
 

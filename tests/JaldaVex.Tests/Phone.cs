@@ -4,12 +4,13 @@ using System.Linq;
 using System.Reflection;
 using Android.App;
 using JaldaVex.Droid;
-using JaldaVex.Backend;
+using Store = JaldaVex.Backend.Store;
 using JaldaVex.Example;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using JaldaVex.Models;
 using JaldaVex.Services;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace JaldaVex.Tests
@@ -37,12 +38,15 @@ namespace JaldaVex.Tests
         }
 
         // A new process starts with the app's static Session empty (the tests share one process):
-        // no user, a new Tracker and Registration, the default settings.
+        // no user, a new Tracker and Registration, the default settings; and without statistics,
+        // which the app's own Clear (as at logout) stands for.
         static void NewProcess()
         {
             foreach (var field in typeof(Session).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 if (!field.IsLiteral)
                     field.SetValue(null, null);
+            StatisticsLastWeek.Instance.Clear();
+            StatisticsCustom.Instance.Clear();
         }
 
         public string Screen => JaldaVex.Example.Screen.Render();
@@ -75,6 +79,31 @@ namespace JaldaVex.Tests
             if (privacy)
                 Assert.True(ServiceClient.SendData("YOUR_CLIENT_ID", "UpsertUserPrivacy", new ParamsUserPrivacy { user = user, InformationPrivacy = true }).Result.Status);
             return nick;
+        }
+
+        // The backend's own login, as from another phone.
+        public static TokenClient LogInElsewhere(string nick, string password = "segreta1")
+        {
+            var result = ServiceClient.SendData("YOUR_PUBLIC_LOGIN_TOKEN", "LoginUser", new LoginParam { UsernameOrEmail = nick, Password = password }).Result;
+            Assert.True(result.Status, result.MessageForUser);
+            return JsonConvert.DeserializeObject<TokenClient>(result.Object.ToString());
+        }
+
+        // A new user logged in elsewhere with a car in use (vehicleId from the catalogue); car is its id.
+        public static TokenClient Driver(long vehicleId, out long car)
+        {
+            var user = LogInElsewhere(NewAccount());
+            var result = ServiceClient.SendData(user.Guid, "UpsertEntity", new ParamsIn { EntityName = "VehicleUserClient", EntityJson = new VehicleUserClient { VehicleId = vehicleId, IsDefault = true } }).Result;
+            Assert.True(result.Status, result.MessageForUser);
+            car = JsonConvert.DeserializeObject<VehicleUserClient>(result.Object.ToString()).Id;
+            return user;
+        }
+
+        // A trip batch as the Tracker sends it, stamped at will; accs are its band counts, the first three also its fuel bands.
+        public static void Upload(string token, long car, DateTime at, double km, int seconds, double[] accs)
+        {
+            var trip = new DataCollectionClient { DriveInSession = Guid.NewGuid().ToString(), TimeStamp = at, DrivingTime = seconds, EsimatedKM = km, VehicleUserId = car, Accs = accs, Fuels = accs.Take(3).ToArray() };
+            Assert.True(ServiceClient.SendData(token, "DataCollectionRegister", new ParamsIn { EntityName = "DataCollectionClient", EntityJson = trip }).Result.Status);
         }
 
         // Job 3: the login form, up to the first page after it.

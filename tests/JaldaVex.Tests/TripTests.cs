@@ -277,22 +277,13 @@ namespace JaldaVex.Tests
             {
                 phone.Sees("=== TutorialPage");
                 Assert.True(AndroidHost.WaitUntil(() => Session.FirabaseUserToken != null, TimeSpan.FromSeconds(5)));
-                Assert.Null(BackendUser(nick)["FCMDevice"].Value<string>());
+                Assert.Null(Phone.LogInElsewhere(nick).User.FCMDevice);
                 phone.Do("tap Inizia").LogIn(nick).AddFirstCar().Do("wait 0.5");
-                Assert.Equal(Session.FirabaseUserToken, BackendUser(nick)["FCMDevice"].Value<string>());
+                Assert.Equal(Session.FirabaseUserToken, Phone.LogInElsewhere(nick).User.FCMDevice);
                 var topics = CrossFirebasePushNotification.Current.SubscribedTopics;
                 Assert.Contains(Session.ConnectedUser.Guid, topics);
                 Assert.Contains(Session.ConnectedUser.Level.Guid, topics);
             }
-        }
-
-        // The user as the backend keeps it, read through its own login.
-        static JToken BackendUser(string nick)
-        {
-            var login = new LoginParam { UsernameOrEmail = nick, Password = "segreta1" };
-            var result = ServiceClient.SendData("YOUR_PUBLIC_LOGIN_TOKEN", "LoginUser", login).Result;
-            Assert.True(result.Status);
-            return JObject.FromObject(result.Object)["User"];
         }
     }
 }

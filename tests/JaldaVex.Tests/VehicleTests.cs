@@ -181,10 +181,7 @@ namespace JaldaVex.Tests
                 settings = phone.Settings;
                 var (token, car) = AndroidHost.Run(() => (Session.AUTH_TOKEN, Session.CurrentUserCar.Id));
                 foreach (var km in new[] { 1200.0, 800.0 })
-                {
-                    var trip = new DataCollectionClient { DriveInSession = Guid.NewGuid().ToString(), TimeStamp = DateTime.Now, DrivingTime = 36000, EsimatedKM = km, VehicleUserId = car, Accs = new double[] { 1, 0, 0, 0 }, Fuels = new double[] { 1, 0, 0 } };
-                    Assert.True(ServiceClient.SendData(token, "DataCollectionRegister", new ParamsIn { EntityName = "DataCollectionClient", EntityJson = trip }).Result.Status);
-                }
+                    Phone.Upload(token, car, DateTime.Now, km, 36000, new double[] { 1, 0, 0, 0 });
             }
             using (var again = new Phone(settings))
                 again.Sees("=== MainPage").Do("tap Auto").Sees("kmAutoLbl: 1.000 - 5.000 Km").Sees("OreTotaliLbl: 10 - 50 ore");
