@@ -149,6 +149,10 @@ namespace JaldaVex.Tests
         public void Dispose()
         {
             AndroidHost.Shutdown();
+            // The process ends, and with it the timer MainApplication started (else every earlier
+            // launch's timer would go on rotating the banners).
+            var timer = typeof(MainApplication).GetField("timer", BindingFlags.Instance | BindingFlags.NonPublic);
+            (timer.GetValue(Android.App.Application.Context) as System.Threading.Timer)?.Dispose();
             Console.SetOut(console);
         }
     }
