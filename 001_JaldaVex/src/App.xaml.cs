@@ -157,12 +157,13 @@ namespace JaldaVex
                 
                 // The check compares full type names, so only an exact ScreenCover swaps back, not
                 // a subclass; a fresh TabbedPageBar is built on each stop and also stored in
-                // Session.
+                // Session. Tracker events may arrive off the UI thread, so the tabs, whose pages
+                // start loading their data as they are built, are built on the main thread too.
                 if (MainPage.GetType().FullName == typeof(ScreenCover).FullName)
                 {
-                    Session.CurrentTabPage = new TabbedPageBar();
                     Device.BeginInvokeOnMainThread(() =>
                     {
+                        Session.CurrentTabPage = new TabbedPageBar();
                         MainPage = Session.CurrentTabPage;
                         MainPage.ForceLayout();
                     });

@@ -112,6 +112,7 @@ namespace Android.App
 					foreach (var field in plugin.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
 						field.SetValue(plugin, null);
 				CrossSensors.Reset();
+				context = new UiContext();
 				LastError = null;
 			});
 		}
@@ -131,7 +132,6 @@ namespace Android.App
 
 		static void Loop()
 		{
-			var context = new UiContext();
 			foreach (var work in queue.GetConsumingEnumerable())
 			{
 				SynchronizationContext.SetSynchronizationContext(context);
@@ -164,9 +164,14 @@ namespace Android.App
 			timer.Dispose();
 		}
 
+		// The looper of the running launch; Shutdown gives the next launch a new one.
+		static UiContext context = new UiContext();
+
+		// A dead process's looper runs nothing more: continuations of the app's awaits that come back
+		// after Shutdown (a late network reply, say) are dropped.
 		sealed class UiContext : SynchronizationContext
 		{
-			public override void Post(SendOrPostCallback d, object state) => AndroidHost.Post(() => d(state));
+			public override void Post(SendOrPostCallback d, object state) => AndroidHost.Post(() => { if (context == this) d(state); });
 			public override void Send(SendOrPostCallback d, object state) => Run(() => d(state));
 			public override SynchronizationContext CreateCopy() => this;
 		}
