@@ -123,6 +123,14 @@ namespace JaldaVex.Tests
             return Sees("=== MainPage");
         }
 
+        // The Auto tab, opened once it holds the car in use, which its OnAppearing reads.
+        public Phone OpenAuto()
+        {
+            var car = typeof(JaldaVex.Views.DatiAuto).GetField("CurrentUserVehicle", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.True(AndroidHost.WaitUntil(() => Session.CurrentTabPage?.Children.OfType<JaldaVex.Views.DatiAuto>().Select(car.GetValue).SingleOrDefault() != null, TimeSpan.FromSeconds(10)));
+            return Do("tap Auto");
+        }
+
         // What the device printed (toasts, shares, notifications) while this phone ran.
         readonly StringWriter printed = new StringWriter();
         readonly TextWriter console = Console.Out, sync;

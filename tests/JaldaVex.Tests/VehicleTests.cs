@@ -18,7 +18,7 @@ namespace JaldaVex.Tests
         {
             CrossMedia.PhotoFile = null;
             var nick = Phone.NewAccount();
-            return new Phone().Do("tap Inizia").LogIn(nick).AddFirstCar().Do("tap Auto").Sees("VehicleBrandLbl: Fiat");
+            return new Phone().Do("tap Inizia").LogIn(nick).AddFirstCar().OpenAuto().Sees("VehicleBrandLbl: Fiat");
         }
 
         // AddCar from the Auto tab: Alfa Romeo Giulietta 1.6, up to the confirmation.
@@ -49,7 +49,7 @@ namespace JaldaVex.Tests
                 phone.Do("set brandPicker 0").Sees("0:Panda").Do("set modelPicker 0").Sees("0:1.2").Do("set versionPicker 0").Sees("Aggiungi Veicolo\n");
                 phone.Do("set brandPicker 2").Sees("0:Golf").Do("tap addBtn").Sees("=== AddCar");
                 phone.Do("set modelPicker 0").Sees("0:1.0 TSI").Do("set versionPicker 0", "wait 1", "tap addBtn").Sees("=== MainPage");
-                phone.Do("tap Auto").Sees("VehicleBrandLbl: Volkswagen").Sees("kmAutoLbl: Dati non disponibili").Sees("La galleria è vuota!");
+                phone.OpenAuto().Sees("VehicleBrandLbl: Volkswagen").Sees("kmAutoLbl: Dati non disponibili").Sees("La galleria è vuota!");
                 Assert.DoesNotContain("CurrentCarBtn", phone.Screen);
             }
         }
@@ -184,7 +184,7 @@ namespace JaldaVex.Tests
                     Phone.Upload(token, car, DateTime.Now, km, 36000, new double[] { 1, 0, 0, 0 });
             }
             using (var again = new Phone(settings))
-                again.Sees("=== MainPage").Do("tap Auto").Sees("kmAutoLbl: 1.000 - 5.000 Km").Sees("OreTotaliLbl: 10 - 50 ore");
+                again.Sees("=== MainPage").OpenAuto().Sees("kmAutoLbl: 1.000 - 5.000 Km").Sees("OreTotaliLbl: 10 - 50 ore");
         }
     }
 }
