@@ -239,6 +239,8 @@ public class Api(Store store, HttpContext context, JsonElement input, byte[] fil
             var code = NewCode();
             user = NewUser(email.Substring(0, email.IndexOf('@')), string.Empty, code, email, null, code);
             user.FacebookId = email;
+            // Facebook gives no birth date: an unknown one is a date 80 or more years back, which the app reads as "not given".
+            user.BirthDate = new DateTime(1900, 1, 1);
         }
         return NewToken(user, login);
     }

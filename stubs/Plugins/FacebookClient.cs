@@ -1,9 +1,11 @@
-// Stand-in for Plugin.FacebookClient (a sign-in service): answers for the test identity in JALDAVEX_FACEBOOK_USER, else "cancelled".
+// Stand-in for Plugin.FacebookClient (a sign-in service): answers for the test identity in JALDAVEX_FACEBOOK_USER, else "cancelled";
+// the sign-in is kept in the Settings stand-in's file until Logout.
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Plugin.FacebookClient.Abstractions;
+using Plugin.Settings;
 
 namespace Plugin.FacebookClient.Abstractions
 {
@@ -74,7 +76,12 @@ namespace Plugin.FacebookClient
 		class TestIdentity : IFacebookClient
 		{
 			public bool IsLoggedIn => ActiveToken != null;
-			public string ActiveToken { get; private set; }
+			// Kept on the phone until Logout, as the SDK keeps its login: in the settings' file.
+			public string ActiveToken
+			{
+				get => CrossSettings.Current.GetValueOrDefault("FacebookClient.ActiveToken", null);
+				private set => CrossSettings.Current.AddOrUpdateValue("FacebookClient.ActiveToken", value);
+			}
 			public string[] ActivePermissions { get; private set; } = new string[0];
 
 			public Task<FacebookResponse<bool>> LoginAsync(string[] permissions, FacebookPermissionType permissionType = FacebookPermissionType.Read)

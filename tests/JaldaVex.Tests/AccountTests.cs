@@ -15,6 +15,20 @@ namespace JaldaVex.Tests
             return new Phone().Do("tap Inizia").LogIn(nick).AddFirstCar().Do("tap Profilo");
         }
 
+        // Jobs 4 and 10 for a new Facebook identity; ends on the Profilo tab.
+        static Phone FacebookHome(string email)
+        {
+            Environment.SetEnvironmentVariable("JALDAVEX_FACEBOOK_USER", email);
+            try
+            {
+                return new Phone().Do("tap Inizia", "tap btFacebookLogin").Sees("=== GDPRPopup").Do("tap AcceptBtn").AddFirstCar().Do("tap Profilo");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("JALDAVEX_FACEBOOK_USER", null);
+            }
+        }
+
         static User Stored(string nick) => Phone.Backend.S.Users.Single(u => u.Nickname == nick);
 
         [Fact]
@@ -153,6 +167,29 @@ namespace JaldaVex.Tests
             }
             Assert.Equal(2006, Stored(nick).YearPatentRelease);
             Assert.Equal(new DateTime(1985, 2, 3), Stored(nick).BirthDate.Value.Date);
+        }
+
+        [Fact]
+        public void AFacebookUserWithoutBirthDateEditsTheProfile()
+        {
+            var email = "fb" + DateTime.Now.Ticks + "@example.it";
+            using (var phone = FacebookHome(email))
+            {
+                phone.Do("tap profilo.png").Sees("BirthdayPicker: [data] " + DateTime.Today.ToString("yyyy-MM-dd"));
+                phone.Do("set BirthdayPicker 1985-02-03", "tap ConfirmBtn").Sees("aggiornato con successo");
+            }
+            Assert.Equal(new DateTime(1985, 2, 3), Phone.Backend.S.Users.Single(u => u.Email == email).BirthDate.Value.Date);
+        }
+
+        [Fact]
+        public void ARestartedFacebookUserStillEditsAsAFacebookUser()
+        {
+            string settings;
+            using (var phone = FacebookHome("fb" + DateTime.Now.Ticks + "@example.it"))
+                settings = phone.Settings;
+            // No birth date given yet: the start asks for one, and the editor offers the nickname to choose.
+            using (var again = new Phone(settings))
+                again.Sees("=== BirthDayPopup").Do("tap AcceptBtn").Sees("=== ModifyProfilePopup").Sees("nicknameEntry");
         }
 
         [Fact]
