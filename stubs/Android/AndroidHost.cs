@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Runtime;
+using Plugin.FacebookClient;
 using Plugin.FirebasePushNotification;
 using Plugin.Geolocator;
 using Plugin.Sensors;
@@ -112,6 +113,11 @@ namespace Android.App
 					foreach (var field in plugin.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
 						field.SetValue(plugin, null);
 				CrossSensors.Reset();
+				// Nor does the Facebook client hold in memory more than a new one (its sign-in is on storage).
+				var facebook = CrossFacebookClient.Current;
+				var fresh = Activator.CreateInstance(facebook.GetType(), true);
+				foreach (var field in facebook.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+					field.SetValue(facebook, field.GetValue(fresh));
 				context = new UiContext();
 				LastError = null;
 			});

@@ -15,19 +15,22 @@ namespace JaldaVex.Tests
             return new Phone().Do("tap Inizia").LogIn(nick).AddFirstCar().Do("tap Profilo");
         }
 
-        // Jobs 4 and 10 for a new Facebook identity; ends on the Profilo tab.
-        static Phone FacebookHome(string email)
+        // Job 4 with this identity given to the Facebook stand-in, up to consenting.
+        static Phone FacebookLogIn(Phone phone, string email)
         {
             Environment.SetEnvironmentVariable("JALDAVEX_FACEBOOK_USER", email);
             try
             {
-                return new Phone().Do("tap Inizia", "tap btFacebookLogin").Sees("=== GDPRPopup").Do("tap AcceptBtn").AddFirstCar().Do("tap Profilo");
+                return phone.Do("tap btFacebookLogin").Sees("Hai effettuato l'accesso con Facebook").Do("tap AcceptBtn");
             }
             finally
             {
                 Environment.SetEnvironmentVariable("JALDAVEX_FACEBOOK_USER", null);
             }
         }
+
+        // Jobs 4 and 10 for a new Facebook identity; ends on the Profilo tab.
+        static Phone FacebookHome(string email) => FacebookLogIn(new Phone().Do("tap Inizia"), email).AddFirstCar().Do("tap Profilo");
 
         static User Stored(string nick) => Phone.Backend.S.Users.Single(u => u.Nickname == nick);
 
@@ -86,15 +89,7 @@ namespace JaldaVex.Tests
             using (var phone = new Phone())
             {
                 phone.Do("tap Inizia", "tap btFacebookLogin").Sees("Inserisci username e password");
-                Environment.SetEnvironmentVariable("JALDAVEX_FACEBOOK_USER", "fb" + DateTime.Now.Ticks + "@example.it");
-                try
-                {
-                    phone.Do("tap btFacebookLogin").Sees("Hai effettuato l'accesso con Facebook").Do("tap AcceptBtn").Sees("=== ChargeCar");
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("JALDAVEX_FACEBOOK_USER", null);
-                }
+                FacebookLogIn(phone, "fb" + DateTime.Now.Ticks + "@example.it").Sees("=== ChargeCar");
             }
         }
 

@@ -39,16 +39,12 @@ namespace JaldaVex.Tests
 
         // A new process starts with the app's static Session empty (the tests share one process):
         // no user, a new Tracker and Registration, the default settings; and without statistics,
-        // which the app's own Clear (as at logout) stands for; the Facebook stand-in keeps nothing in memory.
+        // which the app's own Clear (as at logout) stands for.
         static void NewProcess()
         {
             foreach (var field in typeof(Session).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 if (!field.IsLiteral)
                     field.SetValue(null, null);
-            var facebook = Plugin.FacebookClient.CrossFacebookClient.Current;
-            var fresh = Activator.CreateInstance(facebook.GetType(), true);
-            foreach (var field in facebook.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                field.SetValue(facebook, field.GetValue(fresh));
             StatisticsLastWeek.Instance.Clear();
             StatisticsCustom.Instance.Clear();
         }
