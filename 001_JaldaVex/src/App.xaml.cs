@@ -102,7 +102,7 @@ namespace JaldaVex
             }
             catch (Exception ex)
             {
-
+                Logger.INSTANCE.Log("Parametri applicazione non disponibili", ex, "JaldaVex.App", "GetApplicationParamenterPrivacy");
             }
         }
 

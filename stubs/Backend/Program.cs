@@ -92,8 +92,8 @@ public static class Program
         }
         if (HttpMethods.IsGet(request.Method))
         {
-            // The client appends its JSON unencoded: take everything after "sParamsIn=" and decode
-            // %xx only, so a '+' stays a '+'.
+            // The client appends its JSON escaped, as the only value: take everything after
+            // "sParamsIn=" and decode %xx only, so a '+' stays a '+'.
             var query = request.QueryString.Value ?? string.Empty;
             int at = query.IndexOf("sParamsIn=", StringComparison.Ordinal);
             text = at < 0 ? null : Uri.UnescapeDataString(query.Substring(at + "sParamsIn=".Length));

@@ -26,12 +26,13 @@ namespace JaldaVex.Tests
                 Session.ApplicationParameters[v.Key] = new ParametersClient { Key = v.Key, Value = v.Value };
         }
 
+        // One sample a second, as a trip records them.
         static Accelerations Samples(params double[] values)
         {
             var list = new Accelerations();
             var at = new DateTime(2026, 1, 1);
             foreach (var v in values)
-                list.Add(new Acceleration { TimeStamp = at, Value = v, Type = v >= 0 ? "ACC" : "DEC" });
+                list.Add(new Acceleration { TimeStamp = at.AddSeconds(list.Count), Value = v, Type = v >= 0 ? "ACC" : "DEC" });
             return list;
         }
 

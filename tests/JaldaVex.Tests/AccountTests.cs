@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using JaldaVex.Backend;
 using JaldaVex.Services;
+using Plugin.Connectivity;
 using Xunit;
 
 namespace JaldaVex.Tests
@@ -42,7 +43,10 @@ namespace JaldaVex.Tests
             {
                 phone.Do("tap Inizia", "tap btRegister", "set nameEntry Mario", "set surnameEntry Rossi", "set emailEntry " + nick + "@example.it");
                 phone.Do("set passwordEntry segreta").Sees("almeno 6 caratteri");
-                phone.Do("set passwordEntry segreta1", "set confirmPasswordEntry segreta1", "set nicknameEntry " + nick, "set BirthdayPicker 1990-05-12", "tap signUpBtn");
+                phone.Do("set passwordEntry segreta1", "set confirmPasswordEntry segreta1", "set nicknameEntry " + nick, "set BirthdayPicker 1990-05-12");
+                // A password changed after its confirmation no longer matches it.
+                phone.Do("set passwordEntry segreta2", "tap signUpBtn").Sees("Non hai indicato tutte le informazioni richieste.");
+                phone.Do("set passwordEntry segreta1", "tap signUpBtn");
                 phone.Sees("=== ConfirmSignUpPopup").Do("tap ConfirmBtn").Sees("=== GDPRPopup").Do("tap AcceptBtn");
                 phone.Sees("Registrazione avvenuta con successo").Do("tap chiudi").LogIn(nick).Sees("=== ChargeCar");
             }
@@ -90,6 +94,44 @@ namespace JaldaVex.Tests
             {
                 phone.Do("tap Inizia", "tap btFacebookLogin").Sees("Inserisci username e password");
                 FacebookLogIn(phone, "fb" + DateTime.Now.Ticks + "@example.it").Sees("=== ChargeCar");
+            }
+        }
+
+        [Fact]
+        public void AFacebookPlaceholderEmailBecomesTheFacebookOne()
+        {
+            var email = "fb" + DateTime.Now.Ticks + "@example.it";
+            FacebookHome(email).Dispose();
+            var user = Phone.Backend.S.Users.Single(u => u.Email == email);
+            user.Email = user.Code + "@nomail.it";
+            Environment.SetEnvironmentVariable("JALDAVEX_FACEBOOK_USER", email);
+            try
+            {
+                using (var phone = new Phone())
+                    phone.Do("tap Inizia", "tap btFacebookLogin").Sees("=== BirthDayPopup");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("JALDAVEX_FACEBOOK_USER", null);
+            }
+            Assert.Equal(email, user.Email);
+        }
+
+        [Fact]
+        public void AMissingParameterAfterLoginBringsTheFormBack()
+        {
+            var nick = Phone.NewAccount();
+            var parameters = Phone.Backend.Parameters;
+            var range = parameters["Range_Km_Ore"];
+            parameters.Remove("Range_Km_Ore");
+            try
+            {
+                using (var phone = new Phone())
+                    phone.Do("tap Inizia").LogIn(nick).Sees("Errore imprevisto").Sees("* loginBtn");
+            }
+            finally
+            {
+                parameters["Range_Km_Ore"] = range;
             }
         }
 
@@ -158,6 +200,15 @@ namespace JaldaVex.Tests
             using (var phone = Home(nick))
             {
                 phone.Do("tap profilo.png", "set BirthdayPicker 2015-01-01", "tap ConfirmBtn").Sees("più di 16 anni");
+                CrossConnectivity.Current.IsConnected = false;
+                try
+                {
+                    phone.Do("tap ConfirmBtn").Sees("Connessione Internet assente");
+                }
+                finally
+                {
+                    CrossConnectivity.Current.IsConnected = true;
+                }
                 phone.Do("set BirthdayPicker 1985-02-03", "set LicensePicker 50", "tap ConfirmBtn").Sees("aggiornato con successo");
             }
             Assert.Equal(2006, Stored(nick).YearPatentRelease);
@@ -185,6 +236,21 @@ namespace JaldaVex.Tests
             // No birth date given yet: the start asks for one, and the editor offers the nickname to choose.
             using (var again = new Phone(settings))
                 again.Sees("=== BirthDayPopup").Do("tap AcceptBtn").Sees("=== ModifyProfilePopup").Sees("nicknameEntry");
+        }
+
+        // Job 38: each photo taken in the popup becomes the profile picture; the car keeps none.
+        [Fact]
+        public void EveryPhotoOfTheProfilePopupIsTheProfilePicture()
+        {
+            var nick = Phone.NewAccount();
+            using (var phone = Home(nick))
+            {
+                phone.Do("tap ProfileImage", "photo " + VehicleTests.Photo(300), "tap GalleryImg").Sees("Foto caricata!");
+                var first = Stored(nick).Image;
+                phone.Do("back", "photo " + VehicleTests.Photo(400), "tap CameraImg").Sees("Foto caricata!");
+                Assert.NotEqual(first, Stored(nick).Image);
+            }
+            Assert.Empty(Phone.Backend.S.VehicleUsers.Single(v => v.UserId == Stored(nick).Id).Images);
         }
 
         [Fact]
@@ -218,6 +284,10 @@ namespace JaldaVex.Tests
             using (var phone = Home(nick))
             {
                 phone.Do("tap impostazioni.png", "tap Privacy e Condizioni Generali", "tap MarketingGDPR", "tap ConfirmButton").Sees("=== Setting");
+                // A change the server refuses stays out of the session.
+                Assert.True(ServiceClient.SendData(Session.AUTH_TOKEN, "LogoutUser").Result.Status);
+                phone.Do("tap Privacy e Condizioni Generali", "tap NewsetterGDPR", "tap ConfirmButton", "wait 1").Sees("=== PrivacyPopup");
+                Assert.False(Android.App.AndroidHost.Run(() => Session.ConnectedUser.NewsletterPrivacy));
             }
             Assert.True(Stored(nick).MarketingPrivacy);
         }

@@ -72,10 +72,14 @@ namespace JaldaVex.Tests
         {
             var friend = Account();
             var me = Account();
+            var tagged = Account();
+            var tag = "ugo#" + tagged.UserId % 100000;
+            Send(tagged, "UpsertEntity", new ParamsIn { EntityName = "UserClient", EntityJson = new UserClient { Id = tagged.UserId, Nickname = tag } });
             Link(me, friend, 1);
             using (var phone = new Phone())
             {
                 OnProfile(phone, me).Sees("[lista] 1 righe");
+                phone.Do("set search " + tag, "tap SearchNameBtn").Sees("Vuoi inoltrare la richiesta di collegamento a").Do("tap DeleteBtn");
                 phone.Do("tap SearchNameBtn").Printed("Inserire il codice da ricercare!");
                 phone.Do("set search AB1", "tap SearchNameBtn").Printed("La lunghezza della ricerca deve essere di almeno 4 caratteri");
                 phone.Do("set search " + me.User.Code, "tap SearchNameBtn").Printed("Non puoi aggiungerti ai tuoi collegamenti!");

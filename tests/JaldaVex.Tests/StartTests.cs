@@ -1,4 +1,10 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using JaldaVex.Example;
+using JaldaVex.Services;
 using Xunit;
 
 namespace JaldaVex.Tests
@@ -20,6 +26,36 @@ namespace JaldaVex.Tests
                 again.Sees("=== LoginPage");
         }
     
+        // Every call rests on ServiceClient: one that fails is logged once, and the failed log is not.
+        [Fact]
+        public void AFailedCallIsLoggedOnceNotOverAndOver()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            int connections = 0;
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    server.AcceptTcpClient().Close();
+                    Interlocked.Increment(ref connections);
+                }
+            });
+            var backend = Environment.GetEnvironmentVariable("JALDAVEX_BASE_URL");
+            Environment.SetEnvironmentVariable("JALDAVEX_BASE_URL", "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/api/WebServices");
+            try
+            {
+                Assert.False(ServiceClient.SendData("token", "LogoutUser").Result.Status);
+                Thread.Sleep(2000);
+                Assert.InRange(connections, 1, 4);
+            }
+            finally
+            {
+                server.Stop();
+                Environment.SetEnvironmentVariable("JALDAVEX_BASE_URL", backend);
+            }
+        }
+
         [Fact]
         public void LoginThenFirstCarReachesHome()
         {

@@ -108,6 +108,13 @@ namespace JaldaVex.Tests
                 Assert.False(CrossGeolocator.Current.IsListening);
                 phone.Do("tap impostazioni.png", "tap switchMode", "tap Salva");
                 Assert.True(CrossGeolocator.Current.IsListening);
+                // The notification's stop action ends the service and its listening, for good.
+                var notifications = (NotificationManager)new Context().GetSystemService(Context.NotificationService);
+                new Context().StartService(notifications.Active[973421462].Actions[0].Intent.Intent);
+                Assert.True(AndroidHost.WaitUntil(() => !notifications.Active.ContainsKey(973421462), TimeSpan.FromSeconds(5)));
+                Assert.False(CrossGeolocator.Current.IsListening);
+                phone.Do("tap impostazioni.png", "tap Salva");
+                Assert.False(CrossGeolocator.Current.IsListening);
             }
         }
 

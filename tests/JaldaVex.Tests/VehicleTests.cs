@@ -33,7 +33,7 @@ namespace JaldaVex.Tests
             return ChooseAlfa(OnAutoTab()).Do("tap Conferma").Sees("Complimenti").Do("tap chiudi").Sees("ArrowRight");
         }
 
-        static string Photo(int bytes)
+        internal static string Photo(int bytes)
         {
             var file = Path.Combine(Path.GetTempPath(), "jaldavex-" + Guid.NewGuid().ToString("N") + ".jpg");
             File.WriteAllBytes(file, Enumerable.Repeat((byte)0xd8, bytes).ToArray());
@@ -51,6 +51,18 @@ namespace JaldaVex.Tests
                 phone.Do("set modelPicker 0").Sees("0:1.0 TSI").Do("set versionPicker 0", "wait 1", "tap addBtn").Sees("=== MainPage");
                 phone.OpenAuto().Sees("VehicleBrandLbl: Volkswagen").Sees("kmAutoLbl: Dati non disponibili").Sees("La galleria è vuota!");
                 Assert.DoesNotContain("CurrentCarBtn", phone.Screen);
+            }
+        }
+
+        [Fact]
+        public void AFailedVehicleLookupTurnsAddingOff()
+        {
+            using (var phone = new Phone())
+            {
+                phone.Do("tap Inizia").LogIn(Phone.NewAccount()).Sees("=== ChargeCar").Do("tap btAddCar").Sees("0:Fiat");
+                phone.Do("set brandPicker 0").Sees("0:Panda").Do("set modelPicker 0").Sees("0:1.2").Do("set versionPicker 0").Sees("Aggiungi Veicolo\n");
+                Assert.True(ServiceClient.SendData(Session.AUTH_TOKEN, "LogoutUser").Result.Status);
+                phone.Do("set versionPicker 1").Sees("Aggiungi Veicolo (non attivo)");
             }
         }
 

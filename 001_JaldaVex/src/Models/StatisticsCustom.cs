@@ -55,8 +55,7 @@ namespace JaldaVex.Models
         /// </summary>
         public bool MaxCallReached
         {
-            // Equality test only: the guard allows currentCall to reach maxCall + 1, after which
-            // this property reads false again.
+            // The guard in Evaluate stops at maxCall, so this stays true once the budget is spent.
             get { return currentCall == maxCall; }
         }
 
@@ -110,7 +109,7 @@ namespace JaldaVex.Models
             // Skips the call once the retry budget is spent, unless the current car differs from
             // the one last loaded. It also skips when data is already available for the same car
             // or when nothing has been loaded yet.
-            if (!(currentCall <= maxCall || (lastVehicleUserId != Session.CurrentUserCar.Id && lastVehicleUserId != 0)) ||
+            if (!(currentCall < maxCall || (lastVehicleUserId != Session.CurrentUserCar.Id && lastVehicleUserId != 0)) ||
                 (this.IsAvaliable && (lastVehicleUserId == Session.CurrentUserCar.Id || lastVehicleUserId == 0)))
                 return;
 
@@ -150,27 +149,25 @@ namespace JaldaVex.Models
                         dataPointsStatistics = statisticsOut.ListStatistics.OrderByDescending(list => statisticsOut.ListStatistics.Count()).LastOrDefault();
                         this.IsAvaliable = true;
                         lastVehicleUserId = Session.CurrentUserCar.Id;
-                        // Raising an event with no subscriber throws here. The catch below then
-                        // reports a failure even though the data was stored.
-                        this.OnStatisticsCompleted(this, new EventArgs());
+                        this.OnStatisticsCompleted?.Invoke(this, new EventArgs());
                     }
                     else
                     {
-                        // An empty result raises neither event, so listeners waiting on one of
-                        // them get no signal.
+                        // An empty result completes with no data available, so listeners get a signal.
                         this.IsAvaliable = false;
+                        this.OnStatisticsCompleted?.Invoke(this, new EventArgs());
                     }
                 }
                 else
                 {
                     this.IsAvaliable = false;
-                    this.OnStatisticsFailed(this, new EventArgs());
+                    this.OnStatisticsFailed?.Invoke(this, new EventArgs());
                 }
             }
             catch(Exception exc)
             {
                 this.IsAvaliable = false;
-                this.OnStatisticsFailed(this, new EventArgs());
+                this.OnStatisticsFailed?.Invoke(this, new EventArgs());
             }
         }
     }

@@ -105,7 +105,7 @@ namespace JaldaVex.Models
 
             // Same gate as the custom statistics: stop once the budget is spent unless the car has
             // changed, and stop if data for the same car is already loaded.
-            if (!(currentCall <= maxCall || (lastVehicleUserId != Session.CurrentUserCar.Id && lastVehicleUserId != 0)) ||
+            if (!(currentCall < maxCall || (lastVehicleUserId != Session.CurrentUserCar.Id && lastVehicleUserId != 0)) ||
                 (this.IsAvaliable && (lastVehicleUserId == Session.CurrentUserCar.Id || lastVehicleUserId == 0)))
                 return;
 
@@ -133,25 +133,25 @@ namespace JaldaVex.Models
                         AggregationLevel = dataPoints.Description;
                         this.IsAvaliable = true;
                         lastVehicleUserId = Session.CurrentUserCar.Id;
-                        // Throws if no handler is attached, which the catch turns into
-                        // OnStatisticsFailed.
-                        this.OnStatisticsCompleted(this, new EventArgs());
+                        this.OnStatisticsCompleted?.Invoke(this, new EventArgs());
                     }
                     else
                     {
+                        // An empty result completes with no data available, so listeners get a signal.
                         this.IsAvaliable = false;
+                        this.OnStatisticsCompleted?.Invoke(this, new EventArgs());
                     }
                 }
                 else
                 {
                     this.IsAvaliable = false;
-                    this.OnStatisticsFailed(this, new EventArgs());
+                    this.OnStatisticsFailed?.Invoke(this, new EventArgs());
                 }
             }
             catch(Exception exc)
             {
                 this.IsAvaliable = false;
-                this.OnStatisticsFailed(this, new EventArgs());
+                this.OnStatisticsFailed?.Invoke(this, new EventArgs());
             }
         }
     }

@@ -82,8 +82,7 @@ namespace JaldaVex.Services
             log.MessageBusiness = businessMessage;
             if (ex!=null)
                 log.StackException = ex.InnerException != null ? ex.InnerException.Message : ex.ToString();
-            // SendData reports its own exceptions through Log, so a send that throws here triggers
-            // another Log call.
+            // SendData reports its own exceptions through Log, but not those of a "Log" send.
             var wsRequestResult = await ServiceClient.SendData(Session.AUTH_TOKEN, "Log", log);
         }
 

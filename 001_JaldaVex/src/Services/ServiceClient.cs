@@ -68,8 +68,9 @@ namespace JaldaVex.Services
             catch (Exception ex)
             {
                 // Failures are logged and returned as an empty WSResult; nothing is rethrown to
-                // the caller.
-                Logger.INSTANCE.Log("Trasmissione dati fallita", ex, "JaldaVex.Services.ServiceClient", "SendData");
+                // the caller. A failed log record is not logged again, or it would resend itself.
+                if (method != "Log" && method != "LogApp")
+                    Logger.INSTANCE.Log("Trasmissione dati fallita", ex, "JaldaVex.Services.ServiceClient", "SendData");
                 WSResult result = new WSResult();
                 return result;
             }
@@ -182,9 +183,9 @@ namespace JaldaVex.Services
         {
            
             string json = JsonConvert.SerializeObject(obj);
-            // The object travels in the query string as written: method "Users", default param and
-            // {"Id":5} give Base_Url/Users?sParamsIn={"Id":5}.
-            string url = Session.Base_Url + '/' + method + '?' + param + "=" + json;
+            // The object travels escaped in the query string: method "Users", default param and
+            // {"Id":5} give Base_Url/Users?sParamsIn=%7B%22Id%22%3A5%7D.
+            string url = Session.Base_Url + '/' + method + '?' + param + "=" + Uri.EscapeDataString(json);
             
             HttpClient httpClient = null;
             

@@ -134,9 +134,8 @@ namespace JaldaVex.Services
                 if (CrossPermissions.IsSupported)
                 {
                     var permission = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Sensors);
-                    // The pedometer is subscribed only when the sensor permission is not reported
-                    // as granted.
-                    if (permission != PermissionStatus.Granted && CrossSensors.Pedometer.IsAvailable)
+                    // The pedometer is subscribed only when the sensor permission is granted.
+                    if (permission == PermissionStatus.Granted && CrossSensors.Pedometer.IsAvailable)
                     {
                         CrossSensors.Pedometer.WhenReadingTaken().Subscribe(x =>
                         {

@@ -27,9 +27,9 @@ namespace JaldaVex.ViewModel
         {
             ObservableCollection<object> startdate = new ObservableCollection<object>();
 
-            // The first three letters of the month name in the current culture; this assumes every
-            // culture's month name has at least three characters.
-            startdate.Add(DateTimeFormatInfo.CurrentInfo.GetMonthName(DateTime.Now.Date.Month).Substring(0, 3));
+            // Up to the first three letters of the month name in the current culture.
+            string month = DateTimeFormatInfo.CurrentInfo.GetMonthName(DateTime.Now.Date.Month);
+            startdate.Add(month.Substring(0, Math.Min(3, month.Length)));
 
             // Pads single-digit days so the day column always holds two characters, e.g. 7 becomes
             // "07".

@@ -236,13 +236,17 @@ namespace JaldaVex.Views
                         var vehicleResult = await ServiceClient.GetData(Session.AUTH_TOKEN, "SelectRecord", recordList,
                             "sParamsIn");
                         // The add button is enabled only after a successful vehicle lookup. A
-                        // failed lookup does not disable it here, so a previous selectedVehicle
-                        // may still be used.
+                        // failed lookup drops the previous selectedVehicle and disables it.
                         if (vehicleResult.Status)
                         {
                             this.selectedVehicle = JsonConvert.DeserializeObject<Models.RootVehicle>(vehicleResult.Object.ToString());
                             addBtn.BackgroundColor = Color.FromHex("#349800");
                             addBtn.IsEnabled = true;
+                        }
+                        else
+                        {
+                            this.selectedVehicle = null;
+                            addBtn.IsEnabled = false;
                         }
                     }
                     catch (Exception ex)
@@ -280,10 +284,8 @@ namespace JaldaVex.Views
             {
                 await  addFirstCar();
             }
-            else if (selectedVehicle != null)
+            else if (selectedVehicle != null && selectedVehicle.ListItems.Count > 0)
             {
-                // ListItems[0] assumes the lookup returned at least one vehicle. An empty list
-                // throws here, and this method does not catch it.
                 popup.ConfirmAddCarPopup confirmPopupUp = new popup.ConfirmAddCarPopup(selectedVehicle.ListItems[0]);
                 await Navigation.PushPopupAsync(confirmPopupUp);
             }

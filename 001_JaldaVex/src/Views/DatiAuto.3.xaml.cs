@@ -37,9 +37,8 @@ namespace JaldaVex.Views
             this.VehicleAlimLbl.Text = this.CurrentUserVehicle?.Vehicle?.VehicleVersion?.Name;
 
 
-            // An empty list also takes the else branch, so the arrows and delete icon stay visible
-            // with no cars.
-            if (this.carousel.Count == 1)
+            // With one car or none there is nothing to browse or delete.
+            if (this.carousel.Count <= 1)
             {
                 this.ArrowLeft.IsVisible = false;
                 this.ArrowRight.IsVisible = false;

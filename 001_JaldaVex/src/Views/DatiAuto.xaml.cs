@@ -39,9 +39,6 @@ namespace JaldaVex.Views
                 testAlertLbl.IsVisible = true;
             }
 
-            // The page subscribes to the shared BannerManager instance, so banner changes reach
-            // this page while the subscription exists.
-            BannerManager.Instance.OnBannerChanged += Banner_OnBannerChanged;
             refreshCarousel();
             // The parameter value must be a text Convert.ToBoolean accepts, such as "True" or
             // "False". Any other text throws here.
@@ -92,7 +89,7 @@ namespace JaldaVex.Views
             
 
             // verifico se il veicolo ha immagini e mostro le immagini
-            if (Session.CurrentUserCar.ImgUri != null && Session.CurrentUserCar.ImgUri.Count > 0)
+            if (Session.CurrentUserCar?.ImgUri != null && Session.CurrentUserCar.ImgUri.Count > 0)
             {
                 // The hour is appended as a query value, so the image URL changes at most once an
                 // hour and the image component reloads a changed picture within that hour.
@@ -215,9 +212,8 @@ namespace JaldaVex.Views
                 // The carousel is pointed at the session list each time, so the navigation follows
                 // the latest vehicle list.
                 carousel = Session.VehicleUserList;
-                // When no vehicle is IsDefault, FirstOrDefault gives null. The exception is
-                // swallowed below and the button keeps its previous state.
-                if (CurrentUserVehicle.Guid == Session.VehicleUserList.Where(v => v.IsDefault == true).FirstOrDefault().Guid)
+                // When no vehicle is IsDefault, the vehicle shown is not the one in use.
+                if (CurrentUserVehicle.Guid == Session.VehicleUserList.Where(v => v.IsDefault == true).FirstOrDefault()?.Guid)
                 {
                     CurrentCarBtn.BackgroundColor = Color.White;
                     CurrentCarBtn.TextColor = Color.FromHex("#349800");
@@ -287,7 +283,7 @@ namespace JaldaVex.Views
         {
             
             Dictionary<string, string> filter = new Dictionary<string, string>();
-            filter.Add("VehicleUserId", Session.CurrentUserCar.Id.ToString());
+            filter.Add("VehicleUserId", Session.CurrentUserCar?.Id.ToString());
             // Statistics cover the whole account lifetime, from creation to last access, as
             // yyyyMMdd dates.
             filter.Add("dateFrom", Session.ConnectedUser.CreationDate.ToString("yyyyMMdd"));
@@ -313,9 +309,9 @@ namespace JaldaVex.Views
                     {
                         // Session.Range.DatiAutoKm is read as an ascending list of bounds. With
                         // bounds 1000, 5000, 10000: 500 km gives "meno di 1.000 Km", 3000 gives
-                        // "1.000 - 5.000 Km", and 12000 gives "oltre 10.000 Km". A value equal to
-                        // a bound falls into the next band, so 5000 gives "5.000 - 10.000 Km".
-                        if (Convert.ToInt32(instantStistics.EsimatedKM) > (Session.Range.DatiAutoKm[Session.Range.DatiAutoKm.Count - 1]))
+                        // "1.000 - 5.000 Km", and 10000 or 12000 give "oltre 10.000 Km". A value equal
+                        // to a bound falls into the next band, so 5000 gives "5.000 - 10.000 Km".
+                        if (Convert.ToInt32(instantStistics.EsimatedKM) >= (Session.Range.DatiAutoKm[Session.Range.DatiAutoKm.Count - 1]))
                         {
                             kmAutoLbl.Text = "oltre " + Session.Range.DatiAutoKm[Session.Range.DatiAutoKm.Count - 1].ToString("N0") + " Km";
                             break;
@@ -360,7 +356,7 @@ namespace JaldaVex.Views
                     {
                         // This is the same band lookup as for kilometres, with the hour bounds in
                         // Session.Range.DatiAutoOre assumed to be ascending.
-                        if (totalHours > (Session.Range.DatiAutoOre[Session.Range.DatiAutoOre.Count - 1]))
+                        if (totalHours >= (Session.Range.DatiAutoOre[Session.Range.DatiAutoOre.Count - 1]))
                         {
                             OreTotaliLbl.Text = "oltre " + Session.Range.DatiAutoOre[Session.Range.DatiAutoOre.Count - 1].ToString("N0") + " ore";
                             break;
@@ -427,9 +423,17 @@ namespace JaldaVex.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // The page subscribes to the shared BannerManager instance while it is shown.
+            BannerManager.Instance.OnBannerChanged += Banner_OnBannerChanged;
             // The banner restarts from the first entry each time the page appears.
             updateBanner(0);
             refreshCarouselPosition();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            BannerManager.Instance.OnBannerChanged -= Banner_OnBannerChanged;
         }
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
@@ -440,9 +444,9 @@ namespace JaldaVex.Views
         void refreshCarouselPosition()
         {
             carousel = Session.VehicleUserList;
-            // Unlike setButtonVehicleColor, this is not wrapped. A null CurrentUserVehicle or no
-            // default vehicle throws here.
-            if (CurrentUserVehicle.Guid == Session.VehicleUserList.Where(v => v.IsDefault == true).FirstOrDefault().Guid)
+            // Unlike setButtonVehicleColor, this is not wrapped. With no default vehicle nothing
+            // is shown, and the button reads as in use.
+            if (CurrentUserVehicle?.Guid == Session.VehicleUserList.Where(v => v.IsDefault == true).FirstOrDefault()?.Guid)
             {
                 CurrentCarBtn.Text = "Veicolo in uso";
                 CurrentCarBtn.BackgroundColor = Color.White;

@@ -50,13 +50,17 @@ namespace JaldaVex.Views
 
             // Throws if the parameter is missing or not a boolean string.
             slConsumo.IsVisible = Convert.ToBoolean(Session.ApplicationParameters["UI_Statistics_Show_Consumption"].Value);
-
-            BannerManager.Instance.OnBannerChanged += Banner_OnBannerChanged;
         }
 
         private void Banner_OnBannerChanged(object sender, BannerEventArgs e)
         {
             updateBanner(e.CurrentPosition);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            BannerManager.Instance.OnBannerChanged -= Banner_OnBannerChanged;
         }
 
         private void DeletePopupClicked(object o, EventArgs e)
@@ -89,6 +93,8 @@ namespace JaldaVex.Views
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+            // The shared BannerManager reaches this page only while it is shown.
+            BannerManager.Instance.OnBannerChanged += Banner_OnBannerChanged;
             updateBanner(0);
             MarcaEModello.Text = $@"{Session.CurrentUserCar?.Vehicle?.VehicleBrand?.Name} / {Session.CurrentUserCar?.Vehicle?.VehicleModel?.Name}";
 
@@ -97,7 +103,7 @@ namespace JaldaVex.Views
             // dateFrom and dateTo are both today, so the statistics cover only the current day.
             var values = new Dictionary<string, string>
             {
-                { "VehicleUserId", Session.CurrentUserCar.Id.ToString() },
+                { "VehicleUserId", Session.CurrentUserCar?.Id.ToString() },
                 { "dateFrom", DateTime.Now.ToString("yyyyMMdd") },
                 { "dateTo", DateTime.Now.ToString("yyyyMMdd") }
             };

@@ -203,12 +203,12 @@ namespace JaldaVex.Views
                                     try
                                     {
                                         // Accounts created through Facebook without an email get
-                                        // an "@nomail" placeholder. It is replaced from the
-                                        // Facebook response and pushed back to the server. Any
-                                        // failure is swallowed, so login continues.
+                                        // an "@nomail" placeholder. It is replaced with the email
+                                        // of the Facebook response and pushed back to the server.
+                                        // Any failure is swallowed, so login continues.
                                         if (Services.Session.ConnectedUser.Email.Contains("@nomail"))
                                         {
-                                            Services.Session.ConnectedUser.Email = fr.Data.ToString();
+                                            Services.Session.ConnectedUser.Email = Newtonsoft.Json.Linq.JObject.Parse(fr.Data)["email"]?.ToString() ?? Services.Session.ConnectedUser.Email;
                                             ParamsIn param = new ParamsIn { EntityName = "UserClient", EntityJson = Services.Session.ConnectedUser };
                                             await Services.ServiceClient.SendData(Services.Session.AUTH_TOKEN, "UpsertEntity", param);
                                         }
@@ -465,7 +465,7 @@ namespace JaldaVex.Views
         /// <summary>
         /// This runs after a token is set: it checks the version, asks for consent, loads settings,
         /// levels and vehicles, then opens the main tabs. It is async void, so callers cannot await
-        /// it, and errors are only logged.
+        /// it; a failed step brings the form back with a message.
         /// </summary>
         private async void onAutoLogin(int type) // 1 --> normal 2 --> facebook
         {
@@ -596,6 +596,14 @@ namespace JaldaVex.Views
                                     await Navigation.PushModalAsync(new TabbedPageBar(false), true);
                                 }
                             }
+                            else
+                            {
+                                showLoginError(resultVehicle.MessageForUser);
+                            }
+                        }
+                        else
+                        {
+                            showLoginError(resultLevel.MessageForUser);
                         }
                     }
                 }
@@ -628,7 +636,25 @@ namespace JaldaVex.Views
             {
                 Debug.WriteLine(ex.ToString());
                 Services.Logger.INSTANCE.Log("Error login", ex, "JaldaVex.Views.Login", "onAutoLogin()");
+                showLoginError(null);
             }
+        }
+        /// <summary>
+        /// Back to the idle form after a failed step of onAutoLogin, with the server's message or
+        /// a generic one.
+        /// </summary>
+        private void showLoginError(string message)
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                indicator.IsRunning = false;
+                accessLbl.IsVisible = false;
+                entryLayout.IsVisible = true;
+                buttonLayout.IsVisible = true;
+                signupLayout.IsVisible = true;
+                lblAlert.Text = message ?? "Errore imprevisto";
+                alertLayout.IsVisible = true;
+            });
         }
         private async void getAccountSettings()
         {

@@ -72,10 +72,6 @@ namespace JaldaVex.Views
             // including when the evaluation was started elsewhere.
             StatisticsCustom.Instance.OnStatisticsCompleted += StatisticsCustom_OnStatisticsCompleted;
             StatisticsLastWeek.Instance.OnStatisticsCompleted += StatisticsLastWeek_OnStatisticsCompleted;
-            // Removing the handler before adding it keeps this page instance from being registered
-            // twice on the shared BannerManager.
-            BannerManager.Instance.OnBannerChanged -= Banner_OnBannerChanged;
-            BannerManager.Instance.OnBannerChanged += Banner_OnBannerChanged;
 
             // The call is not awaited because a constructor cannot await. Failures are logged
             // inside the method, and the constructor continues while the request runs.
@@ -385,6 +381,10 @@ namespace JaldaVex.Views
             try
             {
                 base.OnAppearing();
+                // Removing the handler before adding it keeps this page instance from being
+                // registered twice on the shared BannerManager, which reaches it while it is shown.
+                BannerManager.Instance.OnBannerChanged -= Banner_OnBannerChanged;
+                BannerManager.Instance.OnBannerChanged += Banner_OnBannerChanged;
                 // The banner resets to the first entry every time the page appears.
                 updateBanner(0);
 
@@ -450,6 +450,12 @@ namespace JaldaVex.Views
             {
                 Logger.INSTANCE.Log("OnAppearing", ex, GetType().FullName, "OnAppearing");
             }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            BannerManager.Instance.OnBannerChanged -= Banner_OnBannerChanged;
         }
 
         private void hidePosition()

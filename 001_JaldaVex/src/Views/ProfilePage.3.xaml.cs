@@ -36,6 +36,7 @@ namespace JaldaVex.Views
         protected async override void OnAppearing()
         {
             base.OnAppearing();
+            BannerManager.Instance.OnBannerChanged += Banner_OnBannerChanged;
             updateBanner(0);
             updateStatistic();         
             double fontsize = Math.Round(DependencyService.Get<IGetFontSize>().IGetFontSize(),1);
@@ -88,6 +89,12 @@ namespace JaldaVex.Views
 
             // Awaited last so the profile fields are filled before the request runs.
             await OnLoadWaintingConnectionsUsers();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            BannerManager.Instance.OnBannerChanged -= Banner_OnBannerChanged;
         }
     }
 }

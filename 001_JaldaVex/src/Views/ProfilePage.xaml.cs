@@ -43,10 +43,9 @@ namespace JaldaVex.Views
                 testAlertLbl.IsVisible = true;
             }
 
-            // These singleton events keep a reference to this page for as long as the handlers
-            // stay attached.
+            // This singleton event keeps a reference to this page for as long as the handler
+            // stays attached; the banner's is attached while the page is shown.
             StatisticsLastWeek.Instance.OnStatisticsCompleted += Statistic_OnStatisticsCompleted;
-            BannerManager.Instance.OnBannerChanged += Banner_OnBannerChanged;
 
             nameLastnameLabel.Text = Session.ConnectedUser.Name + " " + Session.ConnectedUser.LastName;
 

@@ -41,8 +41,6 @@ namespace JaldaVex.Views
                 // Swipes on SwipeLayout come back through the ISwipeCallBack methods below.
                 recognizer = new SwipeListener(SwipeLayout, this);
 
-                BannerManager.Instance.OnBannerChanged += Banner_OnBannerChanged;
-                Session.Tracker.OnChangedState += Tracker_OnChangedState;
                 //evento che risponde all' avvenuto cambio di stato di guida (passeggero o guidatore)
                 MessagingCenter.Subscribe<object, bool>(this, "MESSAGING_CENTER_SWIPE_EVENT", async (sender, ispassenger) => 
                 {
@@ -191,6 +189,9 @@ namespace JaldaVex.Views
             base.OnAppearing();
             enter = false;
             firsttime = true;
+            // The singletons' events reach this page only while it is shown.
+            BannerManager.Instance.OnBannerChanged += Banner_OnBannerChanged;
+            Session.Tracker.OnChangedState += Tracker_OnChangedState;
             try
             {
                 if (Session.ApplicationParameters.ContainsKey("DataCollection_NoDriving_Time_Limit"))
@@ -208,6 +209,13 @@ namespace JaldaVex.Views
             {
                 Logger.INSTANCE.Log("ScreenCover", ex, "JaldaVex.ScreenCover", "OnAppearing");
             }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            BannerManager.Instance.OnBannerChanged -= Banner_OnBannerChanged;
+            Session.Tracker.OnChangedState -= Tracker_OnChangedState;
         }
 
         #region interface per swipe layout

@@ -61,8 +61,9 @@ namespace JaldaVex.Views
                         // compared with the confirmation and sent is the trimmed text.
                         passwordEntry.Text = passwordEntry.Text.Trim();
                         // checkPassword is cleared before scoring so a password that was strong
-                        // earlier but weakened on a later edit no longer counts.
-                        passwordLabel.IsVisible = false; checkPassword = false;
+                        // earlier but weakened on a later edit no longer counts; the confirmation
+                        // counts only while it still matches.
+                        passwordLabel.IsVisible = false; checkPassword = false; checkConfirmPassword = passwordEntry.Text.Equals(confirmPasswordEntry.Text);
                     
                         // Any score other than Blank, Strong or VeryStrong falls to the default
                         // branch and keeps checkPassword false, so only those two scores allow
@@ -103,9 +104,8 @@ namespace JaldaVex.Views
                         confirmPasswordLabel.IsVisible = false;
                         checkConfirmPassword = false;
 
-                        // Confirmation is checked only when this entry loses focus, so editing the
-                        // password afterwards leaves checkConfirmPassword true with the old
-                        // comparison until the confirm entry is left again.
+                        // Confirmation is checked when this entry loses focus, and again when the
+                        // password entry does.
                         if (passwordEntry.Text != null && passwordEntry.Text.Equals(confirmPasswordEntry.Text))
                         { confirmPasswordLabel.IsVisible = false; checkConfirmPassword = true; confirmPasswordLabel.Text = string.Empty; }
                         else
@@ -158,10 +158,8 @@ namespace JaldaVex.Views
                             return;
                         }
 
-                        // 5840 days is 16 × 365, so leap days are not counted; someone born 16
-                        // calendar years ago today has lived about four more days than that and
-                        // already passes this check.
-                        if (DateTime.Now.Subtract(date).TotalDays < 5840)
+                        // Under 16 until the 16th birthday.
+                        if (date > DateTime.Today.AddYears(-16))
                         {
                             BirthLabelObl.Text = "Devi avere più di 16 anni" + Environment.NewLine + "per poterti iscrivere";
                             BirthLabelObl.IsVisible = true;

@@ -87,6 +87,7 @@ namespace JaldaVex.Views
         double last_y = 0.0;
         double last_z = 0.0;
         DateTime lastPopupOpen = DateTime.Now;
+        IDisposable accelerometer;
 
         public TabbedPageBar (bool isFromFacebook = false)
         {
@@ -131,11 +132,6 @@ namespace JaldaVex.Views
                 CrossFirebasePushNotification.Current.Subscribe(Session.ConnectedUser.Company.Guid);
             }
 
-            CrossSensors.Accelerometer.WhenReadingTaken().Subscribe((Plugin.Sensors.MotionReading e) =>
-            {
-                SensorValueChanged(e);
-            });
-
             // The session is marked as driver, and this page is registered as the current tab page
             // before tracking starts.
             Session.DriverMode = DrivingMode.Driver;
@@ -168,18 +164,20 @@ namespace JaldaVex.Views
         {
             try
             {
-                // Birth dates giving an age of 80 or more are replaced with today. The user then
-                // falls under the under-age check below and gets the birthday popup.
-                if (((DateTime.Now.Year - Session.ConnectedUser.BirthDate.Value.Year) >= 80))
+                // Birth dates giving an age of 80 or more are taken as today, not given. The user
+                // then falls under the under-age check below and gets the birthday popup; the
+                // session keeps the stored date.
+                DateTime birthDate = Session.ConnectedUser.BirthDate.Value;
+                if (((DateTime.Now.Year - birthDate.Year) >= 80))
                 {
-                    Session.ConnectedUser.BirthDate = DateTime.Now;
+                    birthDate = DateTime.Now;
                 }
 
                 if (!IsFromFacebook)
                 {
-                    // 5840 days is 16 × 365, so roughly users younger than 16 are asked to confirm
-                    // their birth date. Facebook logins skip this.
-                    if (DateTime.Now.Subtract(Session.ConnectedUser.BirthDate.Value).TotalDays < 5840)
+                    // Users younger than 16 are asked to confirm their birth date. Facebook logins
+                    // skip this.
+                    if (birthDate > DateTime.Today.AddYears(-16))
                     {
                         await Navigation.PushPopupAsync(new JaldaVex.Views.popup.BirthDayPopup(true));
                     }
@@ -376,6 +374,17 @@ namespace JaldaVex.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // Shakes are read while this page is shown.
+            accelerometer = CrossSensors.Accelerometer.WhenReadingTaken().Subscribe((Plugin.Sensors.MotionReading e) =>
+            {
+                SensorValueChanged(e);
+            });
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            accelerometer?.Dispose();
         }
 
     }

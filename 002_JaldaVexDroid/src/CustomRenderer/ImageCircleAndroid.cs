@@ -62,7 +62,9 @@ namespace JaldaVex.Droid.CustomRenderer
                 int shortestSide = System.Math.Min(Width, Height) / 2;
                 shortestSide -= StrokeWidth / 2;
 
-                RoundRect = new RectF(Left, Top, Right, Bottom);
+                // The canvas is the view's own, so the rectangle starts at 0, 0 whatever the view's
+                // position in its parent.
+                RoundRect = new RectF(0, 0, Width, Height);
 
                 // The clipping of the circle or rectangle for our image
                 Path path = new Path();

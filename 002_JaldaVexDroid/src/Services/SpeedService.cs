@@ -174,7 +174,7 @@ namespace JaldaVex.Droid.Services
 		/// distance is 0, so updates are driven by time alone. For example, 5000 asks for roughly
 		/// one reading every 5 s.
 		/// </summary>
-		private void locatorRestart(int minTime)
+		private async void locatorRestart(int minTime)
 		{
 			try
 			{
@@ -186,9 +186,9 @@ namespace JaldaVex.Droid.Services
 				if (locator != null)
 				{
 					// Stopping first replaces the current listener, so a new interval or accuracy
-					// takes effect.
+					// takes effect. A failed start reaches the catch below.
 					locator.StopListeningAsync();
-					locator.StartListeningAsync(
+					await locator.StartListeningAsync(
 
 						TimeSpan.FromMilliseconds(minTime),
 						0,
@@ -381,6 +381,18 @@ namespace JaldaVex.Droid.Services
 		{
 			try
 			{
+
+				// The location listening, its handlers and the registration messages end with the
+				// service.
+				if (locator != null)
+				{
+					locator.PositionChanged -= Locator_PositionChanged;
+					locator.PositionError -= Locator_PositionError;
+					locator.StopListeningAsync();
+				}
+				MessagingCenter.Unsubscribe<object>(this, "MESSAGING_CENTER_LOCATION_START_REGISTRATION");
+				MessagingCenter.Unsubscribe<object>(this, "MESSAGING_CENTER_LOCATION_SOFT_REGISTRATION");
+				MessagingCenter.Unsubscribe<object>(this, "MESSAGING_CENTER_LOCATION_STOP_REGISTRATION");
 
 				// cancel the notity
 				var notificationManager = (NotificationManager)GetSystemService(NotificationService);

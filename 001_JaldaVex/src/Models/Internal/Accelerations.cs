@@ -64,9 +64,9 @@ namespace JaldaVex.Models.Internal
 
             double maxAcc = this.Max(x => Math.Abs(x.Value));
 
-            // Sample standard deviation (divides by Count - 1), computed per timestamp group over
-            // the whole list. With one sample this divides by zero and yields NaN or infinity.
-            var groupByTimestamp = this.GroupBy(x => x.TimeStamp).Select(a => new { StandardDeviation = Math.Sqrt(a.Sum(s => ((s.Value - average) * (s.Value - average))) / (this.Count - 1)) });
+            // Sample standard deviation (divides by Count - 1) over the whole list; a single sample
+            // has a deviation of 0.
+            double standardDeviation = this.Count > 1 ? Math.Sqrt(this.Sum(s => ((s.Value - average) * (s.Value - average))) / (this.Count - 1)) : 0;
 
             var posAcc = this.Where(x =>  x.Type == "ACC");
             var posDec = this.Where(x => x.Type == "DEC");
@@ -78,10 +78,6 @@ namespace JaldaVex.Models.Internal
             this.maxDecValue = 0;
             if (posDec != null && posDec.Count() > 0)
                 this.maxDecValue = posDec.OrderBy(item => item.Value).FirstOrDefault().Value;
-
-            // Only the first timestamp group's deviation is used. For example, values 1 and 3 at
-            // one timestamp give a mean of 2 and sqrt((1 + 1) / 1) ≈ 1.41.
-            double standardDeviation = groupByTimestamp.FirstOrDefault().StandardDeviation;
 
             accA = 0;
             accB = 0;
@@ -95,10 +91,9 @@ namespace JaldaVex.Models.Internal
             // decided on the rounded figure.
             standardDeviation = Math.Round(standardDeviation, 2);
 
-            // Bands run from the highest deviation down: above StdC, then [StdB, StdC), then
-            // [StdA, StdB), then below StdA. A NaN deviation matches no branch and leaves every
-            // counter at zero.
-            if (standardDeviation > Convert.ToDouble(Session.ApplicationParameters["Acceleration_Dev_StdC"].Value))
+            // Bands run from the highest deviation down: StdC and above, then [StdB, StdC), then
+            // [StdA, StdB), then below StdA.
+            if (standardDeviation >= Convert.ToDouble(Session.ApplicationParameters["Acceleration_Dev_StdC"].Value))
             {
 
                 // Within each band, maxAcc is tested against the thresholds from highest to

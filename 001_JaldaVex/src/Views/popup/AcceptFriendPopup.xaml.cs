@@ -160,7 +160,7 @@ namespace JaldaVex.Views.popup
 
                         // The first test skips the ListItems access when the deserialised result
                         // is null. A null ListItems would still throw.
-                        if (userVehicle == null || userVehicle != null && userVehicle.ListItems.Count == 0)
+                        if (userVehicle == null || userVehicle != null && !userVehicle.ListItems.Any(v => v.IsDefault))
                         {
                             WithoutStatistics.IsVisible = true;
                             WithoutStatisticsLbl.Text = "Le statistiche di "+ relatedUserGlobal.UserRelatedUser.Name + " non sono disponibili";
@@ -168,22 +168,18 @@ namespace JaldaVex.Views.popup
                         }
                         else
                         {
-                            // FirstOrDefault yields null when no vehicle is flagged IsDefault; the
-                            // next line then throws, and the catch only logs, leaving both
-                            // statistics panels hidden.
+                            // The branch above has made sure a vehicle is flagged IsDefault.
                             VehicleUserClient vehicleRequest = userVehicle.ListItems.Where(v => v.IsDefault).FirstOrDefault();
 
                             ParamsIn paramIn2 = new ParamsIn() { Id = vehicleRequest.Id };
                             WSResult result2 = await ServiceClient.GetData(Session.AUTH_TOKEN, "GetStatisticsLastWeek", paramIn2, "sParamsIn");
 
-                            if (result2.Object != null && result2.Status)
+                            var sParameters = result2.Object != null && result2.Status ? Newtonsoft.Json.JsonConvert.DeserializeObject<ParamsStatisticsOut>(result2.Object.ToString()) : null;
+                            if (sParameters?.ListStatistics.Count > 0)
                             {
-                                var sParameters = Newtonsoft.Json.JsonConvert.DeserializeObject<ParamsStatisticsOut>(result2.Object.ToString());
-
                                 // Both values come from the last entry of ListStatistics and the
-                                // last point of its series. With an empty ListStatistics,
-                                // LastOrDefault returns null and the member access throws into the
-                                // catch.
+                                // last point of its series; an empty ListStatistics shows the
+                                // unavailable message below.
                                 OtherPosition.Text = sParameters.ListStatistics.LastOrDefault().Position.LastOrDefault().ToString();
                                 // Convert.ToInt32 rounds the score to the nearest integer, with
                                 // halves going to even: 72.5 shows as 72 and 73.5 shows as 74.

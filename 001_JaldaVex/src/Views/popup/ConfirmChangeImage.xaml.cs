@@ -13,8 +13,7 @@ namespace JaldaVex.Views.popup
 	public partial class ConfirmChangeImage
 	{
 		/// <summary>
-		/// Set from the constructor and cleared after the first upload, so any later confirm on
-		/// this same popup uploads as the vehicle picture.
+		/// Set from the constructor: every confirm on this popup uploads to the same target.
 		/// </summary>
 		bool isUserImg;
 		string text;
@@ -82,10 +81,9 @@ namespace JaldaVex.Views.popup
                     // A null photo (capture cancelled) ends without upload or message.
                     if (photo != null)
                     {
-                        // Local copy of the target, because the field is cleared before the upload
-                        // result comes back.
                         bool user = false;
-                        byte[] image = Helpers.ImageHelper.StreamToArray(photo.GetStream());
+                        byte[] image;
+                        using (var stream = photo.GetStream()) image = Helpers.ImageHelper.StreamToArray(stream);
                         Dictionary<string, string> parameters = new Dictionary<string, string>();
                         if (isUserImg)
                         {
@@ -98,9 +96,6 @@ namespace JaldaVex.Views.popup
                             parameters.Add("TypeItem", "VehicleUser");
                             parameters.Add("IdItem", Session.CurrentUserCar.Id.ToString());
                         }
-                        // Cleared before the upload, so a second confirm on this popup sends
-                        // TypeItem "VehicleUser" even if it first opened for the user image.
-                        isUserImg = false;
                         var result = await ServiceClient.SendImage(JaldaVex.Services.Session.AUTH_TOKEN, image, "UploadFileImage", parameters);
                         if (result.Status == true)
                         {

@@ -88,7 +88,8 @@ namespace JaldaVex.Views.popup
                     {
 
                         bool user = false;
-                        byte[] image = ImageHelper.StreamToArray(photo.GetStream());
+                        byte[] image;
+                        using (var stream = photo.GetStream()) image = ImageHelper.StreamToArray(stream);
                         Dictionary<string, string> datiPost = new Dictionary<string, string>();
                         if (isUserImg)
                         {
@@ -102,10 +103,6 @@ namespace JaldaVex.Views.popup
                             datiPost.Add("IdItem", Session.CurrentUserCar.Id.ToString());
                         }
 
-                        // From here on this popup uploads to the vehicle. A later photo taken in
-                        // the same popup goes to "VehicleUser" even if the popup was opened for
-                        // the user picture.
-                        isUserImg = false;
                         var result = await ServiceClient.SendImage(Session.AUTH_TOKEN, image, "UploadFileImage", datiPost);
                         if (result.Status)
                         {
@@ -181,7 +178,8 @@ namespace JaldaVex.Views.popup
                     if (photo != null)
                     {
                         bool user = false;
-                        byte[] image = ImageHelper.StreamToArray(photo.GetStream());
+                        byte[] image;
+                        using (var stream = photo.GetStream()) image = ImageHelper.StreamToArray(stream);
                         Dictionary<string, string> datiPost = new Dictionary<string, string>();
                         if (isUserImg)
                         {
@@ -194,9 +192,6 @@ namespace JaldaVex.Views.popup
                             datiPost.Add("TypeItem", "VehicleUser");
                             datiPost.Add("IdItem", Session.CurrentUserCar.Id.ToString());
                         }
-                        // As in the camera handler, later uploads from this popup go to the
-                        // vehicle.
-                        isUserImg = false;
                         var result = await ServiceClient.SendImage(Session.AUTH_TOKEN, image, "UploadFileImage", datiPost);
                         if (result.Status)
                         {

@@ -143,9 +143,8 @@ namespace JaldaVex.Views.popup
         {
             if (IsNecessary)
             {
-                // 5840 days is 16 × 365, so this is the "at least 16" test without leap days. A
-                // user is treated as 16 a few days before their actual birthday.
-                if ((DateTime.Now.Subtract(BirthdayPicker.Date).TotalDays < 5840))
+                // Under 16 until the 16th birthday.
+                if (BirthdayPicker.Date > DateTime.Today.AddYears(-16))
                 {
                     await Navigation.PushPopupAsync(new BirthDayPopup(false), true);
                 }
@@ -177,18 +176,19 @@ namespace JaldaVex.Views.popup
 
         async void SaveProfileClicked(object o, EventArgs e)
         {
-            if (CrossConnectivity.IsSupported || CrossConnectivity.Current.IsConnected)
+            if (!CrossConnectivity.IsSupported || CrossConnectivity.Current.IsConnected)
             {
                 messageLabel.IsVisible = false;
                 indicator.IsRunning = true;
 
-                // This is the same 5840-day (16 × 365) threshold used when closing. Under it,
-                // nothing is sent and the Annulla button is disabled.
-                if ((DateTime.Now.Subtract(BirthdayPicker.Date).TotalDays < 5840))
+                // This is the same 16-year threshold used when closing. Under it, nothing is sent
+                // and the Annulla button is disabled.
+                if (BirthdayPicker.Date > DateTime.Today.AddYears(-16))
                 {
                     messageLabel.Text = "Devi avere più di 16 anni per continuare!";
                     messageLabel.IsVisible = true;
                     deleteBtn.IsEnabled = false;
+                    indicator.IsRunning = false;
                     return;
                 }
                 else
@@ -283,6 +283,7 @@ namespace JaldaVex.Views.popup
             else
             {
                 messageLabel.Text = "Connessione Internet assente";
+                messageLabel.IsVisible = true;
                 deleteBtn.IsEnabled = false;
             }
 
@@ -310,7 +311,7 @@ namespace JaldaVex.Views.popup
             // BirthDayPopup, so the popup stack stays open.
             if (IsNecessary)
             {
-                if ((DateTime.Now.Subtract(BirthdayPicker.Date).TotalDays < 5840))
+                if (BirthdayPicker.Date > DateTime.Today.AddYears(-16))
                 {
                     await Navigation.PushPopupAsync(new BirthDayPopup(false), true);
                     return;
@@ -318,6 +319,7 @@ namespace JaldaVex.Views.popup
                 else
                 {
                     await Navigation.PopAllPopupAsync(true);
+                    return;
                 }
 
             }

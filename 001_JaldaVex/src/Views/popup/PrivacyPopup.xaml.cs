@@ -65,8 +65,9 @@ namespace JaldaVex.Views.popup
                 if(isFromModifyPopup == false) {
                     Indicator.IsRunning = true;
                     Indicator.IsVisible = true;
-                    UserClient entityJson = new UserClient();                    
-                    entityJson = Session.ConnectedUser;
+                    // A copy of the session user, so the session keeps its flags until the server
+                    // accepts the change.
+                    UserClient entityJson = Newtonsoft.Json.JsonConvert.DeserializeObject<UserClient>(Newtonsoft.Json.JsonConvert.SerializeObject(Session.ConnectedUser));
                     entityJson.MarketingPrivacy = MarketingGDPR.IsToggled;
                     entityJson.NewsletterPrivacy = NewsetterGDPR.IsToggled;
                     ParamsIn param = new ParamsIn { EntityName = "UserClient", EntityJson = entityJson };

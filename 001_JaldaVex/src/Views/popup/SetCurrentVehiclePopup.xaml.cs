@@ -41,7 +41,7 @@ namespace JaldaVex.Views.popup
                 try
                 {
                     // The buttons stay disabled for the rest of the request so it cannot be sent
-                    // twice. They are re-enabled only when an exception is caught.
+                    // twice. They are re-enabled when the request fails.
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         ConfirmBtn.IsEnabled = false;
@@ -49,18 +49,17 @@ namespace JaldaVex.Views.popup
                         indicator.IsRunning = true;
                     });
 
-                    // Every other vehicle in the session loses its default flag before the request
-                    // is sent, so this happens even when the call fails or reports no success.
-                    foreach (var car in Session.VehicleUserList)
-                    {
-                        if (car.Id != vuc.Id)
-                            car.IsDefault = false;
-                    }
-
                     var ParamDefault = new ParamsSigleIdClient() { Id = vuc.Id };
                     var resultUpsert = await ServiceClient.SendData(Session.AUTH_TOKEN, "SetVechicleUserIsDefault", ParamDefault);
                     if (resultUpsert.Status)
                     {
+                        // Every other vehicle in the session loses its default flag once the server
+                        // has accepted the change.
+                        foreach (var car in Session.VehicleUserList)
+                        {
+                            if (car.Id != vuc.Id)
+                                car.IsDefault = false;
+                        }
                         vuc.IsDefault = true;
                         Session.CurrentUserCar = vuc;
                         // Both statistics sets are cleared and re-evaluated for the new vehicle
@@ -73,6 +72,14 @@ namespace JaldaVex.Views.popup
                         MessagingCenter.Send<object>(this, "MESSAGING_CENTER_VEHICLE_CHANGED");
                         var message = @"JALDAVEX inizierà a profilare il tuo stile di guida per questo veicolo";
                         await Navigation.PushPopupAsync(new ConfirmUtilizationCarPopup(message));
+                    }
+                    else
+                    {
+                        indicator.IsRunning = false;
+                        ConfirmBtn.IsEnabled = true;
+                        DeleteBtn.IsEnabled = true;
+                        AlertLbl.Text = resultUpsert.MessageForUser ?? "Errore imprevisto";
+                        AlertLbl.IsVisible = true;
                     }
                 }
                 catch (Exception ex)

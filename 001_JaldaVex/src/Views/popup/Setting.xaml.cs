@@ -115,7 +115,10 @@ namespace JaldaVex.Views.popup
                 SettingStorage = JsonConvert.SerializeObject(Session.UserSetting);
                 await Navigation.PopAllPopupAsync();
             }
-            catch { }
+            catch
+            {
+                DependencyService.Get<IGetToast>().GetToast("Errore imprevisto, riprova più tardi", "", false);
+            }
         }
 
         async void Close(object o, EventArgs te)
