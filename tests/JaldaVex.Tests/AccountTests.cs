@@ -16,13 +16,14 @@ namespace JaldaVex.Tests
             return new Phone().Do("tap Inizia").LogIn(nick).AddFirstCar().Do("tap Profilo");
         }
 
-        // Job 4 with this identity given to the Facebook stand-in, up to consenting.
-        static Phone FacebookLogIn(Phone phone, string email)
+        // Job 4 with this identity given to the Facebook stand-in, up to consenting (a first login asks for it).
+        static Phone FacebookLogIn(Phone phone, string email, bool consent = true)
         {
             Environment.SetEnvironmentVariable("JALDAVEX_FACEBOOK_USER", email);
             try
             {
-                return phone.Do("tap btFacebookLogin").Sees("Hai effettuato l'accesso con Facebook").Do("tap AcceptBtn");
+                phone.Do("tap btFacebookLogin");
+                return consent ? phone.Sees("Hai effettuato l'accesso con Facebook").Do("tap AcceptBtn") : phone;
             }
             finally
             {
@@ -104,16 +105,8 @@ namespace JaldaVex.Tests
             FacebookHome(email).Dispose();
             var user = Phone.Backend.S.Users.Single(u => u.Email == email);
             user.Email = user.Code + "@nomail.it";
-            Environment.SetEnvironmentVariable("JALDAVEX_FACEBOOK_USER", email);
-            try
-            {
-                using (var phone = new Phone())
-                    phone.Do("tap Inizia", "tap btFacebookLogin").Sees("=== BirthDayPopup");
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("JALDAVEX_FACEBOOK_USER", null);
-            }
+            using (var phone = new Phone())
+                FacebookLogIn(phone.Do("tap Inizia"), email, consent: false).Sees("=== BirthDayPopup");
             Assert.Equal(email, user.Email);
         }
 

@@ -5,10 +5,11 @@ namespace JaldaVex.Helpers
     public class ImageHelper
     {
         /// <summary>
-        /// Copies from the stream's current position to the end. The input stream stays open.
+        /// Copies from the stream's current position to the end, then closes the input stream.
         /// </summary>
         public static byte[] StreamToArray(Stream input)
         {
+            using (input)
             using (MemoryStream ms = new MemoryStream())
             {
                 input.CopyTo(ms);

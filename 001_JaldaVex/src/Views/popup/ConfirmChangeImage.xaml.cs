@@ -82,8 +82,7 @@ namespace JaldaVex.Views.popup
                     if (photo != null)
                     {
                         bool user = false;
-                        byte[] image;
-                        using (var stream = photo.GetStream()) image = Helpers.ImageHelper.StreamToArray(stream);
+                        byte[] image = Helpers.ImageHelper.StreamToArray(photo.GetStream());
                         Dictionary<string, string> parameters = new Dictionary<string, string>();
                         if (isUserImg)
                         {

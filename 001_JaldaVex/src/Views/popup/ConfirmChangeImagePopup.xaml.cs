@@ -88,8 +88,7 @@ namespace JaldaVex.Views.popup
                     {
 
                         bool user = false;
-                        byte[] image;
-                        using (var stream = photo.GetStream()) image = ImageHelper.StreamToArray(stream);
+                        byte[] image = ImageHelper.StreamToArray(photo.GetStream());
                         Dictionary<string, string> datiPost = new Dictionary<string, string>();
                         if (isUserImg)
                         {
@@ -178,8 +177,7 @@ namespace JaldaVex.Views.popup
                     if (photo != null)
                     {
                         bool user = false;
-                        byte[] image;
-                        using (var stream = photo.GetStream()) image = ImageHelper.StreamToArray(stream);
+                        byte[] image = ImageHelper.StreamToArray(photo.GetStream());
                         Dictionary<string, string> datiPost = new Dictionary<string, string>();
                         if (isUserImg)
                         {
