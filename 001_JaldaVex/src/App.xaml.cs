@@ -35,8 +35,7 @@ namespace JaldaVex
         {
             get
             {
-                var value = appSettings.GetValueOrDefault("TUTORIAL", true);
-                return value;
+                return appSettings.GetValueOrDefault("TUTORIAL", true);
             }
             set
             {

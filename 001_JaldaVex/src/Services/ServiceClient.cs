@@ -239,8 +239,6 @@ namespace JaldaVex.Services
             HttpClient httpClient = null;
             try
             {
-                byte[] fileContents = image;
-
                 Uri webService = new Uri(url);
                 var requestMessage = new HttpRequestMessage(HttpMethod.Post, webService);
                 // Sends the body at once instead of waiting for a 100-Continue reply.
@@ -248,7 +246,7 @@ namespace JaldaVex.Services
 
                 var multiPartContent = new MultipartFormDataContent();
 
-                var byteArrayContent = new ByteArrayContent(fileContents);
+                var byteArrayContent = new ByteArrayContent(image);
                 byteArrayContent.Headers.Add("Content-Type", "application/octet-stream");
                 var uniqueId = Guid.NewGuid();
                

@@ -230,7 +230,7 @@ namespace JaldaVex.Services
 
             try
             {
-                // These three values are read here but none of them is used in the code shown.
+                // These three values are read here but none of them is used.
                 this.accMinValueList = Convert.ToInt32(Session.ApplicationParameters["DataCollection_Acc_MinListValues"].Value);
                 this.accMinValue = Convert.ToDouble(Session.ApplicationParameters["DataCollection_Acc_MinValue"].Value);
                 this.accMinTotalSeconds = Convert.ToDouble(Session.ApplicationParameters["DataCollection_Acc_SecondsRange"].Value);

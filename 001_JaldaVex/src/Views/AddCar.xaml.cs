@@ -76,7 +76,7 @@ namespace JaldaVex.Views
                                 Id = 0,
                                 EntityName = "VehicleModelClient",
                                 Page = 1,
-                                PageSize = 1000,
+                                PageSize = Session.PAGING_SIZE_LARGE,
                                 strFilters = filterString
                             };
                             var result = await ServiceClient.GetData(Session.AUTH_TOKEN, "SelectRecord", recordList, "sParamsIn");
@@ -136,7 +136,7 @@ namespace JaldaVex.Views
                                 Id = 0,
                                 EntityName = "VehicleVersionClient",
                                 Page = 1,
-                                PageSize = 1000,
+                                PageSize = Session.PAGING_SIZE_LARGE,
                                 strFilters = filterString
                             };
                             var result = await ServiceClient.GetData(Session.AUTH_TOKEN, "SelectRecord", recordList, "sParamsIn");
@@ -230,7 +230,7 @@ namespace JaldaVex.Views
                             Id = 0,
                             EntityName = "VehicleClient",
                             Page = 1,
-                            PageSize = 1000,
+                            PageSize = Session.PAGING_SIZE_LARGE,
                             strFilters = filterString
                         };
                         var vehicleResult = await ServiceClient.GetData(Session.AUTH_TOKEN, "SelectRecord", recordList,
@@ -367,7 +367,7 @@ namespace JaldaVex.Views
                     Id = 0,
                     EntityName = "VehicleBrandClient",
                     Page = 1,
-                    PageSize = 1000
+                    PageSize = Session.PAGING_SIZE_LARGE
                 };
                 WSResult result = await ServiceClient.GetData(Session.AUTH_TOKEN,"SelectRecord",recordList,"sParamsIn");
                 if (result.Status)

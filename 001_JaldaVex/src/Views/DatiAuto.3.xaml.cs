@@ -56,10 +56,10 @@ namespace JaldaVex.Views
             ConsumoAutoLbl.Text = Services.Session.CurrentUserCar?.Vehicle?.AverageConsumption.ToString();
             this.lbPeriodoDati.Text = "Dal " + Services.Session.CurrentUserCar?.CreationDate.ToString("dd/MM/yyyy") + " al " + DateTime.Today.ToString("dd/MM/yyyy");
 
-            double m = DependencyService.Get<Services.IGetFontSize>().IGetFontSize();
+            double fontsize = DependencyService.Get<Services.IGetFontSize>().IGetFontSize();
             // A system font scale of 1.1 or more gets a taller car panel so the enlarged text is
             // not clipped.
-            if (m >= 1.1)
+            if (fontsize >= 1.1)
             {
                 this.carouselLayout.HeightRequest = 160;
             }

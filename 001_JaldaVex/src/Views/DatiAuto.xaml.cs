@@ -64,11 +64,11 @@ namespace JaldaVex.Views
                 Id = 0,
                 EntityName = "VehicleUserClient",
                 Page = 1,
-                PageSize = 30,
+                PageSize = Session.PAGING_SIZE_SMALL,
                 strFilters = filterString
             };
 
-            var resultVehicle = await ServiceClient.GetData(Session.AUTH_TOKEN, "SelectRecord", recordList, "sParamsIn") as WSResult;
+            var resultVehicle = await ServiceClient.GetData(Session.AUTH_TOKEN, "SelectRecord", recordList, "sParamsIn");
             if (resultVehicle.Status && resultVehicle.Object != null)
             {
                 VehicleUserClient.RootUserVehicleObject vehicleUserObj = JsonConvert.DeserializeObject<VehicleUserClient.RootUserVehicleObject>(resultVehicle.Object.ToString());
@@ -295,7 +295,7 @@ namespace JaldaVex.Views
                 strFilters = filterString
             };
 
-            var result = await ServiceClient.GetData(Session.AUTH_TOKEN, "GetInstantStatistics", paramsIn, "sParamsIn") as WSResult;
+            var result = await ServiceClient.GetData(Session.AUTH_TOKEN, "GetInstantStatistics", paramsIn, "sParamsIn");
 
             if (result.Status && result.Object != null)
             {
@@ -466,9 +466,9 @@ namespace JaldaVex.Views
 
         private async void OnSendImageVehicleClicked(object sender, EventArgs e)
         {
-            string message2 = "Vuoi aggiungere un'immagine?";
+            string message = "Vuoi aggiungere un'immagine?";
             ImageSource img = CurrentVehicleImage.Source;
-            await Navigation.PushPopupAsync(new ConfirmChangeImagePopup(message2, img, false));
+            await Navigation.PushPopupAsync(new ConfirmChangeImagePopup(message, img, false));
         }
         #endregion
     }

@@ -109,10 +109,10 @@ namespace JaldaVex.Views
             };
             string requestStr = Session.OnStringHashtable(values);
 
-            ParamsIn values2 = new ParamsIn();
-            values2.strFilters = requestStr;
+            ParamsIn paramsIn = new ParamsIn();
+            paramsIn.strFilters = requestStr;
 
-            WSResult response = await ServiceClient.GetData(Session.AUTH_TOKEN, "GetInstantStatistics", values2, "sParamsIn");
+            WSResult response = await ServiceClient.GetData(Session.AUTH_TOKEN, "GetInstantStatistics", paramsIn, "sParamsIn");
 
             if (response.Status == true && response.Object != null)
             {

@@ -477,15 +477,14 @@ namespace JaldaVex.Views
                 if (notificationObject.Status && notificationObject.Object != null)
                 {
                     Services.Session.ApplicationParameters = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, ParametersClient>>(notificationObject.Object.ToString());
-                    // The server minimum is compared with this build's version, which is
-                    // hard-coded as 3 here and in AppVersion below. Both must change together on a
-                    // release, or every login will stop at the update popup. A missing
+                    // The server minimum is compared with this build's version,
+                    // Session.ACTUAL_VERSION, also sent as AppVersion below. A missing
                     // Check_Min_Version key, or a value that is not a number, throws and lands in
                     // the catch below.
                     int verApp = Convert.ToInt32(Services.Session.ApplicationParameters["Check_Min_Version"].Value);
                     // When the server requires more than 3, login stops here. Only the update
                     // button stays visible, and the session token stays set in memory.
-                    if (3 < verApp)
+                    if (Services.Session.ACTUAL_VERSION < verApp)
                     {
                         indicator.IsRunning = false;
                         buttonLayout.IsVisible = false;
@@ -541,7 +540,7 @@ namespace JaldaVex.Views
                             // OnStringHashtable's output is passed through unchanged as the
                             // strFilters of the request below.
                             string filterString = Services.Session.OnStringHashtable(filter);
-                            ParamsIn recordList = new ParamsIn { Id = 0, EntityName = "VehicleUserClient", Page = 1, PageSize = 30, strFilters = filterString };
+                            ParamsIn recordList = new ParamsIn { Id = 0, EntityName = "VehicleUserClient", Page = 1, PageSize = Services.Session.PAGING_SIZE_SMALL, strFilters = filterString };
                             WSResult resultVehicle = await Services.ServiceClient.GetData(Services.Session.AUTH_TOKEN, "SelectRecord", recordList);
 
                             if (resultVehicle.Status && resultVehicle.Object != null)
@@ -580,7 +579,7 @@ namespace JaldaVex.Views
                                         YearPatentRelease = Services.Session.ConnectedUser.YearPatentRelease,
                                         OSType = DeviceOS,
                                         OSVersion = DeviceOSVersion,
-                                        AppVersion = 3.ToString(),
+                                        AppVersion = Services.Session.ACTUAL_VERSION.ToString(),
                                     };
                                     ParamsIn param = new ParamsIn { EntityName = "UserClient", EntityJson = entityJson};
                                     WSResult result = await Services.ServiceClient.SendData(Services.Session.AUTH_TOKEN, "UpsertEntity", param);

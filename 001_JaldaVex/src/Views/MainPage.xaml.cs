@@ -41,7 +41,7 @@ namespace JaldaVex.Views
         public MainPage()
         {
             InitializeComponent();
-            PositionListView.ItemTemplate = new DataTemplate(new bd().LoadDataTemplate);
+            PositionListView.ItemTemplate = new DataTemplate(new PositionTemplate().LoadDataTemplate);
             PageHelper.EnsureTopPadding(this);
             if (Xamarin.Forms.Device.RuntimePlatform == Device.iOS)
             {
@@ -89,8 +89,8 @@ namespace JaldaVex.Views
                 // as a boolean on each tap.
                 if (Convert.ToBoolean(Session.ApplicationParameters["MainPage_VisiblePopupChallenge"].Value))
                 {
-                    ChallengePopup infoPopup = new ChallengePopup();
-                    await Navigation.PushPopupAsync(infoPopup);
+                    ChallengePopup challengePopup = new ChallengePopup();
+                    await Navigation.PushPopupAsync(challengePopup);
                 }
                 else
                 {

@@ -144,7 +144,7 @@ namespace JaldaVex.Views
                             {
                                 ParamsIn paramsFriend = new ParamsIn
                                 {
-                                    PageSize = 30,
+                                    PageSize = Session.PAGING_SIZE_SMALL,
                                     Page = 1,
                                     EntityName = "UserClient",
                                     strFilters = search.Text
@@ -224,7 +224,7 @@ namespace JaldaVex.Views
                     Id = 0,
                     EntityName = "UserClient",
                     Page = 1,
-                    PageSize = 30,
+                    PageSize = Session.PAGING_SIZE_SMALL,
                     strFilters = filterString
                 };
 
@@ -310,7 +310,7 @@ namespace JaldaVex.Views
                     imageBanner.Source = string.Empty;
                     // The position comes from the event and indexes Banners directly. An
                     // out-of-range index is caught and the banner is left cleared.
-                    imageBanner.Source = Xamarin.Forms.ImageSource.FromResource(BannerManager.Instance.Banners[position].ImageUrl, (System.Reflection.Assembly)null);
+                    imageBanner.Source = Xamarin.Forms.ImageSource.FromResource(BannerManager.Instance.Banners[position].ImageUrl);
 
                 }
                 catch { }

@@ -42,14 +42,13 @@ namespace JaldaVex.Models.Internal
 		{
 			get
 			{
-				double [] tmp = new double []
+				return new double []
 				{
 					accA,
 					accB,
 					accC,
 					accD
 				};
-				return tmp;
 			}
 		}
 
@@ -128,11 +127,11 @@ namespace JaldaVex.Models.Internal
 
 			double total = 0;
 
-			List<double> tmp = new List<double>();
-			tmp.Add(ar.X);
-			tmp.Add(ar.Y);
-			tmp.Add(ar.Z);
-			double sum = tmp.Sum();
+			List<double> axes = new List<double>();
+			axes.Add(ar.X);
+			axes.Add(ar.Y);
+			axes.Add(ar.Z);
+			double sum = axes.Sum();
 
 			// g is how far the axis sum goes over 1. For example, X=0.2, Y=0.1, Z=0.9 gives sum
 			// 1.2 and g=0.2. Z is largest, so total = (0.1+0.2)-0.2 = 0.1.
@@ -144,17 +143,17 @@ namespace JaldaVex.Models.Internal
 
 
 			// When axes tie for the maximum, the later check wins: Z over Y over X.
-			if (ar.X == tmp.Max())
+			if (ar.X == axes.Max())
 			{
 				total = (ar.Y + ar.Z) - g;
 			}
 
-			if (ar.Y == tmp.Max())
+			if (ar.Y == axes.Max())
 			{
 				total = (ar.X + ar.Z) - g;
 			}
 
-			if (ar.Z == tmp.Max())
+			if (ar.Z == axes.Max())
 			{
 				total = (ar.Y + ar.X) - g;
 			}

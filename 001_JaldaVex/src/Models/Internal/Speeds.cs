@@ -47,12 +47,12 @@ namespace JaldaVex.Models.Internal
 
 					// The samples are copied and the list cleared before the handler runs. The
 					// handler receives the copy as sender.
-					SpeedRecord[] tmp1 = new SpeedRecord[this.Count];
-					this.CopyTo(tmp1);
+					SpeedRecord[] batch = new SpeedRecord[this.Count];
+					this.CopyTo(batch);
 					this.Clear();
 
 					//call it here in order to avoid including al lthe 'speeds' items inside the EventArg object
-					OnRegistrationCompleted.Invoke(tmp1, re);
+					OnRegistrationCompleted.Invoke(batch, re);
 					extraurbanDrivingCount = 0;
 					urbanDrivingCount = 0;
 				}
@@ -123,9 +123,7 @@ namespace JaldaVex.Models.Internal
 
 			if (s.Length > 10)
 			{
-				var tmp = System.Text.RegularExpressions.Regex.Split(s, Environment.NewLine);
-
-				return tmp;
+				return System.Text.RegularExpressions.Regex.Split(s, Environment.NewLine);
 			}
 
 			return new string[] { };

@@ -151,7 +151,7 @@ namespace JaldaVex.Views.popup
                     // that user's vehicles, up to 30 on page 1.
                     string sfilter = Services.Session.OnStringHashtable(hash);
 
-                    ParamsIn paramIn = new ParamsIn() { Id = 0, EntityName = "VehicleUserClient", Page = 1, PageSize = 30, strFilters = sfilter };
+                    ParamsIn paramIn = new ParamsIn() { Id = 0, EntityName = "VehicleUserClient", Page = 1, PageSize = Session.PAGING_SIZE_SMALL, strFilters = sfilter };
                     WSResult result = await ServiceClient.GetData(Session.AUTH_TOKEN, "SelectRecord", paramIn, "sParamsIn");
 
                     if (result.Status && result.Object != null)

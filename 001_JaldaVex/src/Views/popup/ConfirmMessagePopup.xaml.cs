@@ -7,6 +7,7 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Extensions;
 
 using JaldaVex.Models;
+using JaldaVex.Resources;
 using JaldaVex.Services;
 
 namespace JaldaVex.Views.popup
@@ -60,7 +61,7 @@ namespace JaldaVex.Views.popup
                 ConnectToUserClient connectParam = new ConnectToUserClient()
                 {
                     UserIdToConnect = otherUserClient.UserRelatedUser.Id,
-                    State = 0
+                    State = ConnectedType.NONE
                 };
 
                 // State 0 asks the server to interrupt the link with the other user.
@@ -74,7 +75,7 @@ namespace JaldaVex.Views.popup
 
                     // The outcome popup is pushed on top of this one and gets no user, so its
                     // switch value 0 hides the confirm button.
-                    await Navigation.PushPopupAsync(new ConfirmMessagePopup("Collegamento Interrotto", 0, null), true);
+                    await Navigation.PushPopupAsync(new ConfirmMessagePopup("Collegamento Interrotto", GlobalEnum.FunctionType.None, null), true);
                 }
                 else
                 {
@@ -82,11 +83,11 @@ namespace JaldaVex.Views.popup
                     if (result.MessageForUser != null)
                     {
                         TxtWSMessage = result.MessageForUser;
-                        switchCase = 0;
+                        switchCase = GlobalEnum.FunctionType.None;
                     }
                     else
                     {
-                        switchCase = 0;
+                        switchCase = GlobalEnum.FunctionType.None;
                         TxtWSMessage = "Errore imprevisto";
                     }
 

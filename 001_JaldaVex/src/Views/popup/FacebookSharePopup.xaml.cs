@@ -25,7 +25,7 @@ namespace JaldaVex.Views.popup
             if (image == null)
             {
                 // With no photo bytes, the logo embedded in the app is shown instead.
-                SharePhoto.Source = ImageSource.FromResource("JaldaVex.Images.Logo.png", (System.Reflection.Assembly)null);
+                SharePhoto.Source = ImageSource.FromResource("JaldaVex.Images.Logo.png");
             }
             else
             {

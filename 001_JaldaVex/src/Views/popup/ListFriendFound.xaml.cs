@@ -13,7 +13,7 @@ namespace JaldaVex.Views.popup {
         
         public ListFriendFound(UserClientList friendList) {
             this.InitializeComponent();
-            ((Xamarin.Forms.ItemsView<Xamarin.Forms.Cell>)(this.friendListFound)).ItemsSource = friendList.ListItems;
+            this.friendListFound.ItemsSource = friendList.ListItems;
         }
 
         /// <summary>
