@@ -56,8 +56,8 @@ namespace JaldaVex.Droid
                 myService.SetAction ("android.settings.REQUEST_IGNORE_BATTERY_OPTIMIZATIONS");
                 myService.SetAction ("JaldaVex.action.START_SERVICE");
 
-                var numberServiceIntent = new Intent (context, typeof (SpeedService));
-                numberServiceIntent.SetAction ("JaldaVex.action.STOP_SERVICE");
+                var stopServiceIntent = new Intent (context, typeof (SpeedService));
+                stopServiceIntent.SetAction ("JaldaVex.action.STOP_SERVICE");
 
                 // A failed start is logged and swallowed so the Forms app still loads; isStarted
                 // stays false in that case.

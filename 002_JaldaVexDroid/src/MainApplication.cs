@@ -135,7 +135,7 @@ namespace JaldaVex.Droid
 
                             // The vehicle lookup runs only when Check_Min_Version is 3 or lower. A
                             // missing key throws and is caught by the outer catch.
-                            if (3 >= Convert.ToInt32(Session.ApplicationParameters["Check_Min_Version"].Value))
+                            if (Session.ACTUAL_VERSION >= Convert.ToInt32(Session.ApplicationParameters["Check_Min_Version"].Value))
                             {
                                 Dictionary<string, string> filter = new Dictionary<string, string>();
                                 filter.Add("UserId", Session.ConnectedUser.Id.ToString());
@@ -147,7 +147,7 @@ namespace JaldaVex.Droid
                                     Id = 0,
                                     EntityName = "VehicleUserClient", //VehicleUserClient
                                     Page = 1,
-                                    PageSize = 30,
+                                    PageSize = Session.PAGING_SIZE_SMALL,
                                     strFilters = filterString
                                 };
                                 WSResult resultVehicle = await ServiceClient.GetData(Session.AUTH_TOKEN, "SelectRecord", recordList, "sParamsIn");

@@ -59,8 +59,8 @@ namespace JaldaVex.Droid.CustomRenderer
             {
                 // The radius is half the shorter side minus half the stroke, so the border stays
                 // inside the view. For example, 200x150 with stroke 10 gives 75 - 5 = 70.
-                int shortestSide = System.Math.Min(Width, Height) / 2;
-                shortestSide -= StrokeWidth / 2;
+                int radius = System.Math.Min(Width, Height) / 2;
+                radius -= StrokeWidth / 2;
 
                 // The canvas is the view's own, so the rectangle starts at 0, 0 whatever the view's
                 // position in its parent.
@@ -70,7 +70,7 @@ namespace JaldaVex.Droid.CustomRenderer
                 Path path = new Path();
 
                 if (ClipType == ClipType.Circle)
-                    path.AddCircle(Width / 2, Height / 2, shortestSide, Path.Direction.Ccw);
+                    path.AddCircle(Width / 2, Height / 2, radius, Path.Direction.Ccw);
 
                 if (ClipType == ClipType.RoundedRectangle)
                     path.AddRoundRect(RoundRect, RectRadius, RectRadius, Path.Direction.Ccw);
@@ -89,7 +89,7 @@ namespace JaldaVex.Droid.CustomRenderer
                 path = new Path();
 
                 if (ClipType == ClipType.Circle)
-                    path.AddCircle(Width / 2, Height / 2, shortestSide, Path.Direction.Ccw);
+                    path.AddCircle(Width / 2, Height / 2, radius, Path.Direction.Ccw);
 
                 if (ClipType == ClipType.RoundedRectangle)
                     path.AddRoundRect(RoundRect, RectRadius, RectRadius, Path.Direction.Ccw);
