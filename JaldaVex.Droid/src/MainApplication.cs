@@ -133,7 +133,7 @@ namespace JaldaVex.Droid
                                 Session.UserSetting = JsonConvert.DeserializeObject<UserSetting>(MainApplication.SettingStorage);
                             }
 
-                            // The vehicle lookup runs only when Check_Min_Version is 3 or lower. A
+                            // The vehicle lookup runs only when Check_Min_Version is at most ACTUAL_VERSION. A
                             // missing key throws and is caught by the outer catch.
                             if (Session.ACTUAL_VERSION >= Convert.ToInt32(Session.ApplicationParameters["Check_Min_Version"].Value))
                             {

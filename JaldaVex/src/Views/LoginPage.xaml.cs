@@ -482,7 +482,7 @@ namespace JaldaVex.Views
                     // Check_Min_Version key, or a value that is not a number, throws and lands in
                     // the catch below.
                     int verApp = Convert.ToInt32(Services.Session.ApplicationParameters["Check_Min_Version"].Value);
-                    // When the server requires more than 3, login stops here. Only the update
+                    // When the server requires a later version, login stops here. Only the update
                     // button stays visible, and the session token stays set in memory.
                     if (Services.Session.ACTUAL_VERSION < verApp)
                     {
