@@ -309,6 +309,9 @@ namespace JaldaVex.Tests
             {
                 settings = phone.Settings;
                 phone.Do("tap logout.png", "tap No").Sees("=== ProfilePage").Do("tap logout.png", "tap Sì").Sees("=== LoginPage");
+                // A banner tick after the pages that listened to it are gone (as MainApplication's timer sends it).
+                Xamarin.Forms.MessagingCenter.Send<object, object>(Session.Registration, LocalSettings.MESSAGING_CENTER_TIMER_ELAPSED, null);
+                phone.Sees("=== LoginPage");
             }
             using (var again = new Phone(settings))
                 again.Sees("=== LoginPage");

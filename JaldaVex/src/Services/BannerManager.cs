@@ -64,8 +64,7 @@ namespace JaldaVex.Services
 
         /// <summary>
         /// Steps to the next banner and wraps to 0 after the last, e.g. with 3 banners: 0, 1, 2, 0.
-        /// OnBannerChanged is invoked without a null check, so a subscriber must exist before the
-        /// timer fires.
+        /// OnBannerChanged is raised only while a page listens (pages listen while shown).
         /// </summary>
         private void timerElapsed(object sender, object e)
         {
@@ -74,12 +73,12 @@ namespace JaldaVex.Services
                 if (currentPosition < banners.Count - 1)
                 {
                     currentPosition++;
-                    OnBannerChanged(this, new BannerEventArgs(currentPosition));
+                    OnBannerChanged?.Invoke(this, new BannerEventArgs(currentPosition));
                 }
                 else
                 {
                     currentPosition = 0;
-                    OnBannerChanged(this, new BannerEventArgs(currentPosition));
+                    OnBannerChanged?.Invoke(this, new BannerEventArgs(currentPosition));
                 }
 
             }
